@@ -1,0 +1,296 @@
+using System;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.ServiceProcess;
+using System.IO;
+using System.Xml;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using System.Net.Sockets;
+using System.Diagnostics;
+using System.Windows.Forms;
+using VideoOS.CommonUtility;
+using VideoOS.Transact;
+using VideoOS.Transact.Util;
+using VideoOS.Transact.Version;
+
+
+namespace VideoOS.Transact.TransactService
+{
+	/// <summary>
+	/// Installer for the transact service.
+	/// </summary>
+	[RunInstaller(true)]
+	public class ProjectInstaller : Installer
+	{
+		private System.ServiceProcess.ServiceProcessInstaller serviceProcessInstaller1;
+
+		/// <summary>
+		/// the service installer
+		/// </summary>
+		private Lormedex.ServiceUtils.ServiceInstallerEx serviceInstaller1;
+
+		/// <summary>
+		/// Required designer variable.
+		/// </summary>
+		private System.ComponentModel.Container components = null;
+		/// <summary>
+		/// Create project installer instance.
+		/// </summary>
+		public ProjectInstaller()
+		{
+			// This call is required by the Designer.
+			InitializeComponent();
+
+			serviceInstaller1.DisplayName = VersionConstants.ServiceDisplayName;
+			serviceInstaller1.Description = VersionConstants.ServiceDescription;
+			// make sure the service has the right name
+			serviceInstaller1.ServiceName = TransactGlobals.TransactServiceName;
+			// set the recovery options
+			serviceInstaller1.FailCountResetTime = 3600; // reset counter every hour
+			// try to restart after one minute
+			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.Restart, 60 * 1000  ));
+			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.Restart, 60 * 1000 ));
+			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.None, 3 * 1000));
+			// start the service after installation is done
+			serviceInstaller1.StartOnInstall = true;
+		}
+
+		/// <summary>
+		///  Run-time code.
+		/// </summary>
+		/// <param name="disposing"></param>
+		protected override void Dispose( bool disposing )
+		{
+			if (disposing)
+			{
+				if (components != null) 
+				{
+					components.Dispose();
+				}
+			}
+			base.Dispose( disposing );
+		}
+
+		/// <summary>
+		///  Required method for Designer support - do not modify
+		/// 	the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.serviceProcessInstaller1 = new System.ServiceProcess.ServiceProcessInstaller();
+			this.serviceInstaller1 = new Lormedex.ServiceUtils.ServiceInstallerEx();
+			// 
+			// serviceProcessInstaller1
+			// 
+			this.serviceProcessInstaller1.Account = System.ServiceProcess.ServiceAccount.LocalSystem;
+			this.serviceProcessInstaller1.Password = null;
+			this.serviceProcessInstaller1.Username = null;
+			//
+			// serviceInstaller1
+			//
+			this.serviceInstaller1.DisplayName = "Transact Service";
+			this.serviceInstaller1.ServiceName = "TransactService";
+			this.serviceInstaller1.StartType = System.ServiceProcess.ServiceStartMode.Automatic;
+			// 
+			// ProjectInstaller
+			// 
+			this.Installers.AddRange(new System.Configuration.Install.Installer[] {
+																					  this.serviceProcessInstaller1,
+																					  this.serviceInstaller1});
+			this.AfterInstall += new System.Configuration.Install.InstallEventHandler(this.ProjectInstaller_AfterInstall);
+			this.BeforeUninstall += new System.Configuration.Install.InstallEventHandler(this.ProjectInstaller_BeforeUninstall);
+		}
+
+		private void ProjectInstaller_AfterInstall(object sender, System.Configuration.Install.InstallEventArgs e)
+		{
+			try
+			{
+				// Make new transact id
+				TransactGlobals.TransactId = Guid.NewGuid();
+				TransactGlobals.WebserviceProtocol = "http";  
+
+				// Start service to enable new transact id and admin webservice
+				ServiceControl.StartService(TransactGlobals.TransactServiceName);
+
+				InstallPluginOnServer();
+			}
+			catch 
+			{
+			}
+		}
+
+		private void ProjectInstaller_BeforeUninstall(object sender, System.Configuration.Install.InstallEventArgs e)
+		{
+			StopTrayApplication();
+			// Stop service
+			ServiceControl.StopService(TransactGlobals.TransactServiceName);
+			// Remove registry entry
+			RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey,TransactGlobals._RegistryIdProperty);
+			RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey,TransactGlobals._RegistrySOAPServiceNameProperty);
+			RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey,TransactGlobals._RegistrySOAPAdminServiceNameProperty);
+			RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey,TransactGlobals._RegistrySOAPServiceHostProperty);
+			RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey,TransactGlobals._RegistrySOAPServicePortProperty);
+			RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey,TransactGlobals._RegistrySOAPServiceOutsideHostProperty);
+			RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey,TransactGlobals._RegistrySOAPServiceOutsidePortProperty);
+		}
+
+
+		private bool UpdateSOAPData()
+		{
+			bool retVal = true;
+
+			try
+			{
+				// find config file
+				string path = Path.GetDirectoryName(Context.Parameters["InstallPath"].ToString());
+				TransactGlobals.AdminPathFull = path;
+				path = Path.Combine(path,"Installation");
+				string configFilePath = Path.Combine(path, "pluginconfiguration.xml");
+
+				// get vars
+				Guid guid = TransactGlobals.TransactId;
+				string xpath = "/*/pluginconfigurations/pluginconfiguration[@id=\"B3FE37A5-F2DC-4509-A49A-E14089341066\"]/transactplugin/connections" ;
+
+				// load config
+				XmlDocument configurationDocument = new XmlDocument();
+				
+				// remove ReadOnly attribute on file if set
+				FileAttributes fileAttributes = File.GetAttributes(configFilePath);
+				if ((fileAttributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+				{
+					fileAttributes = fileAttributes & ~FileAttributes.ReadOnly;
+					File.SetAttributes(configFilePath, fileAttributes);
+				}
+				
+				// load 
+				configurationDocument.Load(configFilePath);
+
+				// find connection node
+				xpath += "[@id=\"" + guid + "\"]";
+				XmlElement connection = configurationDocument.SelectSingleNode(xpath) as XmlElement;
+
+				// if no connection, create one
+				if (connection == null)
+				{
+					// create path to connections
+					xpath = "/*/pluginconfigurations/pluginconfiguration[@id=\"B3FE37A5-F2DC-4509-A49A-E14089341066\"]/transactplugin/connections" ;
+
+					// find connections
+					XmlNode connections = configurationDocument.SelectSingleNode(xpath);
+
+					// create new element
+					XmlElement newConnection = configurationDocument.CreateElement("connection");
+
+					// add new element
+					connections.AppendChild(newConnection);
+
+					// set to context variable
+					connection  = newConnection;
+				}
+
+
+				// set ID
+				connection.SetAttribute("id",guid.ToString());
+
+				// set transact name
+				connection.SetAttribute("name",TransactGlobals.TransactSOAPServiceName);
+
+				// set transact host
+				connection.SetAttribute("host",TransactGlobals.TransactSOAPServiceHost);
+			
+				// set transact port
+				connection.SetAttribute("port",TransactGlobals.TransactSOAPServicePort);
+
+				// set protocol
+				connection.SetAttribute("protocol",TransactGlobals.WebserviceProtocol);
+
+				// set outside host
+				connection.SetAttribute("outsidehost",TransactGlobals.TransactSOAPServiceOutsideHost);
+			
+				// set outside port
+				connection.SetAttribute("outsideport",TransactGlobals.TransactSOAPServiceOutsidePort);
+
+				// Write to config file
+				configurationDocument.Save(configFilePath);
+			}
+			catch (Exception exc)
+			{
+				retVal = false;
+				string message = "Plug-in configuration update error: " + Environment.NewLine + exc.Message;
+				MessageBox.Show(message , "", MessageBoxButtons.OK, MessageBoxIcon.Error );
+			}
+			return retVal;
+		}
+
+		private bool RunSSCMRegister()
+		{
+			bool retVal = true;
+
+			try
+			{
+				// find register application
+				string path = Path.GetDirectoryName(Context.Parameters["InstallPath"].ToString());
+				path = Path.Combine(path,"Installation");
+				string app = Path.Combine(path, "SSCMRegister.Exe");
+
+				ProcessStartInfo info = new ProcessStartInfo(app);
+				info.WorkingDirectory = path;
+				Process p = Process.Start(info);
+				p.WaitForExit();
+			}
+			catch (Exception exc)
+			{
+				retVal = false;
+				string message = "Plug-in registration failed: " + Environment.NewLine + exc.Message;
+                                MessageBox.Show(message, "", MessageBoxButtons.OK, MessageBoxIcon.Error );
+			}
+			return retVal;
+		}
+
+		private bool RunTrayApplication()
+		{
+			bool retVal = true;
+			
+			try
+			{
+				string path = Path.GetDirectoryName(Context.Parameters["InstallPath"].ToString());
+				string app = Path.Combine(path,"VideoOS.Transact.Tray.Manager.exe");
+				ProcessStartInfo info = new ProcessStartInfo(app);
+				info.WorkingDirectory = path;
+				Process.Start(info);
+			}
+			catch (Exception exc)
+			{
+				retVal = false;
+				string message = "Tray application start failed: " + Environment.NewLine + exc.Message;
+				MessageBox.Show(message , "", MessageBoxButtons.OK, MessageBoxIcon.Error );
+			}
+			return retVal;
+		}
+		
+		private void StopTrayApplication()
+		{
+			try
+			{
+				// Stop tray application
+				Process[] trayList = Process.GetProcessesByName("VideoOS.Transact.Tray.Manager");
+				foreach (Process p in trayList)
+				{
+					p.Kill();	// Brutal, no mercy
+				}
+			}
+			catch  
+			{
+			}
+		}
+
+		private void InstallPluginOnServer()
+		{
+			if (UpdateSOAPData())		// if context setting of SOAP success
+			{
+				RunSSCMRegister();		// Update Plug-in on Server
+			}
+		}
+	}
+}
