@@ -206,7 +206,7 @@ namespace VideoOs.Transact.ClientAdmin
                                 // is not, so a lower-case test text will not match.
                                 regexString = regexString.ToUpper();
                             }
-                            regexString = VideoOS.CommonUtility.WildCardRegEx.WildcardToRegex("*" + regexString + "*");
+                            regexString = VideoOS.Transact.StreamInput.WildCardRegEx.WildcardToRegex("*" + regexString + "*");
                             regex = new System.Text.RegularExpressions.Regex(regexString);
                             break;
 
@@ -226,7 +226,7 @@ namespace VideoOs.Transact.ClientAdmin
                             {
                                 regexString = regexString.ToUpper();
                             }
-                            regexString = VideoOS.CommonUtility.WildCardRegEx.WildcardToRegex(regexString);
+                            regexString = VideoOS.Transact.StreamInput.WildCardRegEx.WildcardToRegex(regexString);
                             regex = new System.Text.RegularExpressions.Regex(regexString);
                             break;
 

@@ -141,7 +141,7 @@ namespace VideoOS.Transact.ClientAdmin
                     {
                         // Hooked before Application.Run so the splash is closed on the first idle
                         // moment after the main form starts its message loop.
-                        Application.Idle += new EventHandler(OnAppIdle);
+                        Application.Idle += new System.EventHandler(OnAppIdle);
 
                         Splasher.Show();
 
@@ -167,7 +167,7 @@ namespace VideoOS.Transact.ClientAdmin
         private static void OnAppIdle(object sender, System.EventArgs e)
         {
             // Unhooks itself so the splash is closed only once, not on every later idle event.
-            Application.Idle -= new EventHandler(OnAppIdle);
+            Application.Idle -= new System.EventHandler(OnAppIdle);
             Splasher.Close();
         }
 

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 
 using VideoOS.CommonUtility;
+using VideoOS.Transact.StreamInput;
 using VideoOS.Transact.Util;
 
 namespace VideoOS.Transact

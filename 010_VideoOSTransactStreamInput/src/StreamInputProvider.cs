@@ -67,7 +67,7 @@ namespace VideoOS.Transact.StreamInput
             bool res = base.Register();
 
             // OK, now add EPSON configuration
-            if (res && oldStatus == TransactProviderRegistrationStatus.ProviderNotRegistered && _epsonDefault)
+            if (res && oldStatus == TransactProviderRegistrationStatus.NotRegistered && _epsonDefault)
             {
                 // The default configuration is inserted only on the first registration; a failed
                 // insert turns the whole registration into a failure even though base.Register()
@@ -212,7 +212,7 @@ namespace VideoOS.Transact.StreamInput
                         // The running state is remembered so Stop resumes only a source that this
                         // capture suspended.
                         SourceState state = Server.GetSourceState(_source);
-                        _sourceRunning = (state == SourceState.SourceRunning);
+                        _sourceRunning = (state == SourceState.Running);
                     }
                     else
                         _sourceRunning = false;

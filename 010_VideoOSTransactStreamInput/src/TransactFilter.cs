@@ -51,12 +51,12 @@ namespace VideoOS.Transact.StreamInput
                     match = filter.FindMatchType(list);
                     // A partial match at the front stops the whole scan, even if a later filter
                     // would fully match, so a split escape sequence is not broken across chunks.
-                    if (match == FilterMatchType.IncompleteMatch)
+                    if (match == FilterMatchType.MatchPrefix)
                     {
                         // we did not have enough data to tell 
                         break;
                     }
-                    if (match == FilterMatchType.FullMatch)
+                    if (match == FilterMatchType.MatchExact)
                     {
                         // Remove the matching part
                         list.RemoveRange(0, filter.Length);
@@ -78,7 +78,7 @@ namespace VideoOS.Transact.StreamInput
                         break;
                     }
                 }
-                if (match == FilterMatchType.IncompleteMatch)
+                if (match == FilterMatchType.MatchPrefix)
                 {
                     // waiting for more data
                     break;

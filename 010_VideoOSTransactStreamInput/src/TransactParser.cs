@@ -31,7 +31,7 @@ namespace VideoOS.Transact.StreamInput
             {
                 // Event masks are comma-separated event GUIDs; the result is cached until
                 // OnEventUpdated clears it.
-                if (_eventsStart == null && _startMask != String.Empty && _searchMethod == MaskPatternMethod.TransactEvent)
+                if (_eventsStart == null && _startMask != String.Empty && _searchMethod == MaskPatternMethod.Events)
                 {
                     _eventsStart = GetEventsFromMask(_startMask);
                 }
@@ -42,7 +42,7 @@ namespace VideoOS.Transact.StreamInput
         {
             get
             {
-                if (_eventsStop == null && _stopMask != String.Empty && _searchMethod == MaskPatternMethod.TransactEvent)
+                if (_eventsStop == null && _stopMask != String.Empty && _searchMethod == MaskPatternMethod.Events)
                 {
                     _eventsStop = GetEventsFromMask(_stopMask);
                 }
@@ -83,7 +83,7 @@ namespace VideoOS.Transact.StreamInput
             {
                 // The mask is used as a regular expression as given; in regular expression mode it
                 // was already converted from wildcards by the listener.
-                if (_regExsStart == null && _startMask != String.Empty && _searchMethod != MaskPatternMethod.TransactEvent)
+                if (_regExsStart == null && _startMask != String.Empty && _searchMethod != MaskPatternMethod.Events)
                 {
                     _regExsStart = new Regex[1];
                     _regExsStart[0] = new Regex(_startMask);
@@ -97,7 +97,7 @@ namespace VideoOS.Transact.StreamInput
         {
             get
             {
-                if (_regExsStop == null && _stopMask != String.Empty && _searchMethod != MaskPatternMethod.TransactEvent)
+                if (_regExsStop == null && _stopMask != String.Empty && _searchMethod != MaskPatternMethod.Events)
                 {
                     _regExsStop = new Regex[1];
                     _regExsStop[0] = new Regex(_stopMask);
@@ -190,14 +190,14 @@ namespace VideoOS.Transact.StreamInput
 
         public bool IsStartTransaction(string line)
         {
-            if (_searchMethod == MaskPatternMethod.TransactEvent)
+            if (_searchMethod == MaskPatternMethod.Events)
                 return IsMatch(line, StartEvents);
             return IsMatch(line, StartRegexs);
         }
 
         public bool IsEndTransaction(string line)
         {
-            if (_searchMethod == MaskPatternMethod.TransactEvent)
+            if (_searchMethod == MaskPatternMethod.Events)
                 return IsMatch(line, StopEvents);
             return IsMatch(line, StopRegexs);
         }

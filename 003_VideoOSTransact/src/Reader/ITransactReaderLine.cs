@@ -30,7 +30,22 @@ namespace VideoOS.Transact.Reader
         /// <summary>
         /// MetaData transaction
         /// </summary>
-        MetaData = 4
+        MetaData = 4,
+
+        /// <summary>
+        /// Receipt line read from a stream input
+        /// </summary>
+        Receipt = 5,
+
+        /// <summary>
+        /// Transaction received as a whole from an xml stream input
+        /// </summary>
+        StreamInput = 6,
+
+        /// <summary>
+        /// Alert raised by an external system
+        /// </summary>
+        EventRaised = 7
     }
 
     /// <summary>

@@ -21,11 +21,6 @@ namespace VideoOS.Transact.StreamInput
         private const int WM_VSCROLL = 0x115;
         private const int WM_HSCROLL = 0x114;
 
-        [DllImport("user32.dll")]
-        private static extern int SetScrollPos(IntPtr hWnd, int nBar, int nPos, bool bRedraw);
-        [DllImport("user32.dll")]
-        private static extern int GetScrollPos(System.IntPtr hWnd, int nBar);
-
         /// <summary>
         /// The control is expected to sit in a Panel inside a FilterEditorControl. When it does,
         /// the filters and encoding come from that editor, and the local fields are ignored.
@@ -48,11 +43,11 @@ namespace VideoOS.Transact.StreamInput
         {
             get
             {
-                return GetScrollPos(Handle, SB_HORZ);
+                return -AutoScrollPosition.X;
             }
             set
             {
-                SetScrollPos(Handle, SB_HORZ, value, true);
+                AutoScrollPosition = new Point(value, VScrollPos);
                 this.Invalidate();
             }
         }
@@ -63,11 +58,11 @@ namespace VideoOS.Transact.StreamInput
         {
             get
             {
-                return GetScrollPos(Handle, SB_VERT);
+                return -AutoScrollPosition.Y;
             }
             set
             {
-                SetScrollPos(Handle, SB_VERT, value, true);
+                AutoScrollPosition = new Point(HScrollPos, value);
                 this.Invalidate();
             }
         }
@@ -97,7 +92,7 @@ namespace VideoOS.Transact.StreamInput
                 OnSelectedFilterChange(this, new EventArgs());
             }
         }
-        public event EventHandler SelectedFilterChange;
+        public event System.EventHandler SelectedFilterChange;
         protected void OnSelectedFilterChange(object sender, EventArgs e)
         {
             if (SelectedFilterChange != null)
@@ -245,7 +240,7 @@ namespace VideoOS.Transact.StreamInput
                 }
             }
         }
-        public event EventHandler SelectedTextChange;
+        public event System.EventHandler SelectedTextChange;
         protected void OnTextSelectedChange(object sender, EventArgs e)
         {
             if (SelectedTextChange != null)
@@ -260,7 +255,7 @@ namespace VideoOS.Transact.StreamInput
                 return Math.Max(SelectedStart, SelectedEnd);
             }
         }
-        public event EventHandler ScrollChange;
+        public event System.EventHandler ScrollChange;
         protected void OnScrollChange(object sender, EventArgs e)
         {
             if (ScrollChange != null)
@@ -379,8 +374,7 @@ namespace VideoOS.Transact.StreamInput
         }
         public void SetScrollPos(Point pos)
         {
-            SetScrollPos(Handle, SB_HORZ, pos.X, true);
-            SetScrollPos(Handle, SB_VERT, pos.Y, true);
+            AutoScrollPosition = pos;
             this.Invalidate();
         }
 

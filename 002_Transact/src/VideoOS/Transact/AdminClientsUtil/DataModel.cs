@@ -200,9 +200,9 @@ namespace VideoOS.Transact.AdminClientsUtil
             }
             catch (FaultException<WSTransactFault> e)
             {
-                // UnKnown and BadParameter get messages specific to the licence code here. All
+                // Undefined and BadParameter get messages specific to the licence code here. All
                 // other fault states use the general handler.
-                if (e.Detail.State == WSTransactFaultState.UnKnown)
+                if (e.Detail.State == WSTransactFaultState.Undefined)
                     MessageBox.Show(_resourceManager.GetString("SLCfailure"), _resourceManager.GetString("ErrorCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 else if (e.Detail.State == WSTransactFaultState.BadParameter)
                     MessageBox.Show(_resourceManager.GetString("SLCInvalid"), _resourceManager.GetString("ErrorCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -1015,7 +1015,7 @@ namespace VideoOS.Transact.AdminClientsUtil
             //Fault reported by the service as a FaultException<WSTransactFault> object
             else if (e is FaultException<WSTransactFault>)
             {
-                // A WSTransactFault whose state is none of Token, BadParameter or UnKnown matches
+                // A WSTransactFault whose state is none of Token, BadParameter or Undefined matches
                 // none of the branches below. It shows no message and is not rethrown, so the
                 // caller only sees the fallback return value.
                 FaultException<WSTransactFault> fault = e as FaultException<WSTransactFault>;
@@ -1032,7 +1032,7 @@ namespace VideoOS.Transact.AdminClientsUtil
                     return;
                 }
                 //An unknown fault
-                else if (fault.Detail.State == WSTransactFaultState.UnKnown)
+                else if (fault.Detail.State == WSTransactFaultState.Undefined)
                 {
                     MessageBox.Show(_resourceManager.GetString("Undefined"), _resourceManager.GetString("ServerCommandFailed"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;

@@ -49,9 +49,9 @@ namespace VideoOS.Transact.TransactService
 			// set the recovery options
 			serviceInstaller1.FailCountResetTime = 3600; // reset counter every hour
 			// try to restart after one minute
-			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.Restart, 60 * 1000  ));
-			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.Restart, 60 * 1000 ));
-			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.None, 3 * 1000));
+			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.RESTART, 60 * 1000  ));
+			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.RESTART, 60 * 1000 ));
+			serviceInstaller1.FailureActions.Add(new Lormedex.ServiceUtils.FailureAction(Lormedex.ServiceUtils.RecoverAction.NONE, 3 * 1000));
 			// start the service after installation is done
 			serviceInstaller1.StartOnInstall = true;
 		}

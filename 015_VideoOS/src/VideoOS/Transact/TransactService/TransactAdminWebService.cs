@@ -53,7 +53,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetMac: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             Check check = new Check();
@@ -75,7 +75,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetSLC: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             string slc = TransactGlobals.TransactLicense;
@@ -95,17 +95,17 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.SetSLC: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             InstallationMode mode = TransactGlobals.GetInstallationMode(slc);
             if (mode == InstallationMode.None)
             {
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Unknown, "Failure validating SLC"));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Undefined, "Failure validating SLC"));
             }
             else if (mode == InstallationMode.Undefined)
             {
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidLicense, "Invalid SLC"));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.BadParameter, "Invalid SLC"));
             }
 
             TransactGlobals.TransactLicense = slc;
@@ -122,7 +122,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetCLK: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             string clk = TransactGlobals.TransactCLCLicense;
@@ -142,7 +142,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.SetCLK: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             TransactGlobals.TransactCLCLicense = clk;
@@ -159,7 +159,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetMaxRunningSources: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             int result = 0;
@@ -213,7 +213,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.SetConnectionData: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             PluginConfigurationXML.UpdateSOAPData(connectionData.Id, connectionData.ServiceName, connectionData.Host, connectionData.Port, connectionData.Protocol, connectionData.OutsideHost, connectionData.OutsidePort);
 
@@ -239,7 +239,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.RemoveConnectionData: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             return PluginConfigurationXML.RemoveSOAPData(id);
         }
@@ -253,7 +253,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetMasters: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             List<WSTransactConnectionData> list = new List<WSTransactConnectionData>();
@@ -271,7 +271,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.CreateMaster: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             return ((IInternalTransactServer)TransactServer.GetInstance()).InsertMaster(data);
@@ -286,7 +286,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.DeleteMaster: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             return ((IInternalTransactServer)TransactServer.GetInstance()).DeleteMaster(data);
@@ -301,7 +301,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetDaysToKeepTransactions: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             return ((IInternalTransactServer) TransactServer.GetInstance()).DaysToKeepTransactions;
@@ -316,7 +316,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.SetDaysToKeepTransactions: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             ((IInternalTransactServer) TransactServer.GetInstance()).DaysToKeepTransactions = days;
@@ -336,7 +336,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetSources: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             List<WSTransactSource> retVal = new List<WSTransactSource>();
@@ -356,7 +356,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             foreach (TransactSource source in TransactServer.GetInstance().Sources)
             {
@@ -377,7 +377,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetSourceState: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             TransactServer server = TransactServer.GetInstance();
             ITransactSource source = server.Sources.GetById(sourceId);
@@ -386,13 +386,13 @@ namespace VideoOS.Transact.TransactService
             {
                 case SourceState.Running:
                     return WSTransactSourceState.Running;
-                case SourceState.Stopped:
-                    return WSTransactSourceState.Stopped;
+                case SourceState.Disabled:
+                    return WSTransactSourceState.Disabled;
                 case SourceState.Suspended:
                     return WSTransactSourceState.Suspended;
-                case SourceState.None:
+                case SourceState.Undefined:
                 default:
-                    return WSTransactSourceState.None;
+                    return WSTransactSourceState.Undefined;
             }
         }
 
@@ -405,7 +405,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.SuspendSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             TransactServer server = TransactServer.GetInstance();
 
@@ -422,12 +422,12 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.ResumeSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             if (!ValidateCLC())
             {
                 TransactLogger.LogDebug("WebService.ResumeSource: CLC max");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.LicenseMax, ""));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.CLC, ""));
             }
 
             TransactServer server = TransactServer.GetInstance();
@@ -445,7 +445,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.CreateSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 	        Properties props = new Properties();
 	        foreach (WSTransactProperty prop in properties)
@@ -476,7 +476,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.CreateSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             Properties props = new Properties();
             foreach (WSTransactProperty prop in properties)
@@ -505,7 +505,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.UpdateSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             Properties props = new Properties();
             foreach (WSTransactProperty prop in properties)
@@ -537,7 +537,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.UpdateSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             Properties props = new Properties();
             foreach (WSTransactProperty prop in properties)
@@ -566,7 +566,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.DeleteSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             TransactServer server = TransactServer.GetInstance();
 
@@ -582,7 +582,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetPropertiesForSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             ITransactSource source = TransactServer.GetInstance().Sources.GetById(sourceId);
 
@@ -603,7 +603,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.SetPropertiesForSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             IInternalTransactSource source = TransactServer.GetInstance().Sources.GetById(sourceId) as IInternalTransactSource;
@@ -626,7 +626,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.CreateConfiguration: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             Properties props = new Properties();
             foreach (WSTransactProperty prop in properties)
@@ -647,7 +647,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.UpdateConfiguration: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             Properties props = new Properties();
             foreach (WSTransactProperty prop in properties)
@@ -668,7 +668,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.DeleteConfiguration: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             return ((IInternalTransactServer) TransactServer.GetInstance()).deleteConfiguration(configurationId);
@@ -683,7 +683,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetConfiguration: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             ITransactSource source = TransactServer.GetInstance().Sources.GetById(sourceId);
             if (source.Configuration != null)
@@ -705,7 +705,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetPropertiesForConfiguration: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             TransactServer server = TransactServer.GetInstance();
@@ -729,7 +729,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.SetPropertiesForConfiguration: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             Properties props = new Properties();
@@ -751,7 +751,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetSourcesForConfiguration: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             List<WSTransactSource> retVal = new List<WSTransactSource>();
@@ -776,7 +776,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetProviders: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             List<WSTransactProvider> list = new List<WSTransactProvider>();
@@ -796,7 +796,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetProvider: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             ITransactProvider pb = TransactServer.GetInstance().Providers[providerId];
             return new WSTransactProvider(pb.Id, pb.Name, pb.Description);
@@ -811,7 +811,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetProviderForSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             ITransactSource source = TransactServer.GetInstance().Sources.GetById(sourceId);
             return new WSTransactProvider(source.Provider.Id, source.Provider.Name, source.Provider.Description);
@@ -826,7 +826,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetSourcesForProvider: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             List<WSTransactSource> list = new List<WSTransactSource>();
             foreach (ITransactSource source in TransactServer.GetInstance().Sources)
@@ -848,7 +848,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetConfigurationsForProvider: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             List<WSTransactConfiguration> list = new List<WSTransactConfiguration>();
             TransactServer server = TransactServer.GetInstance();
@@ -870,7 +870,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.StartCapture: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             TransactServer server = TransactServer.GetInstance();
@@ -892,7 +892,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.StopCapture: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             TransactServer server = TransactServer.GetInstance();
@@ -913,7 +913,7 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetCaptureCount: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
 
             TransactServer server = TransactServer.GetInstance();
@@ -934,13 +934,13 @@ namespace VideoOS.Transact.TransactService
             if (!ValidateToken(token))
             {
                 TransactLogger.LogDebug("WebService.GetNameValueCollectionForSource: token invalid");
-                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
             }
             List<WSTransactProperty> list = new List<WSTransactProperty>();
 
             TransactServer server = TransactServer.GetInstance();
             ITransactProvider provider = server.Providers[server.Providers.IndexOf(providerId)];
-            if (provider.GetType() == typeof (StreamInputProvider))
+            if (provider.GetType().IsSubclassOf(typeof (StreamInputProvider)))
             {
                 ITransactSource source = server.Sources[server.Sources.IndexOf(sourceId)];
                 NameValueCollection nvc = ((StreamInputProvider) provider).MakePropertiesNameValue(source.Properties);
@@ -965,7 +965,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetEvents: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
     		List<WSTransactEvent> retVal = new List<WSTransactEvent>();
     		foreach (ITransactEvent transactEvent in TransactServer.GetInstance().Events)
@@ -988,7 +988,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetEvent: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			WSTransactEvent wsEvent = null;
         	ITransactEvent transactEvent = TransactServer.GetInstance().Events.Find(id);
@@ -1008,7 +1008,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.CreateEvent: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			SearchTypes searchType = (SearchTypes)Enum.Parse(typeof(SearchTypes), eventObj.SearchType);
 			Guid newId = ((IInternalTransactServer)TransactServer.GetInstance()).InsertEvent(eventObj.Name, eventObj.SearchString, searchType, eventObj.EventString, eventObj.CaseSensitive);
@@ -1024,7 +1024,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.UpdateEvent: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			SearchTypes searchType = (SearchTypes)Enum.Parse(typeof(SearchTypes), eventObj.SearchType);
 			bool search = ((IInternalTransactServer)TransactServer.GetInstance()).UpdateEvent(eventObj.Id, eventObj.Name, eventObj.SearchString, searchType, eventObj.EventString, eventObj.CaseSensitive);
@@ -1040,7 +1040,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.DeleteEvent: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			return ((IInternalTransactServer)TransactServer.GetInstance()).DeleteEvent(id);
 		}
@@ -1054,7 +1054,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetEventGroups: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
     		List<WSTransactEventGroup> retVal = new List<WSTransactEventGroup>();
     		foreach (ITransactEventConfiguration transactEventConfiguration in TransactServer.GetInstance().EventConfigurations)
@@ -1073,7 +1073,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetEventGroup: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			WSTransactEventGroup wsEventGroup = null;
         	ITransactEventConfiguration transactEventConfiguration = TransactServer.GetInstance().EventConfigurations.Find(id);
@@ -1093,7 +1093,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.CreateEventGroup: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			CommTypes commType = (CommTypes)Enum.Parse(typeof(CommTypes), eventGroupObj.Protocol);
 			ITransactEvents transactEvents = new TransactEvents();
@@ -1114,7 +1114,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.UpdateEventGroup: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			CommTypes commType = (CommTypes)Enum.Parse(typeof(CommTypes), eventGroupObj.Protocol);
 			ITransactEvents transactEvents = new TransactEvents();
@@ -1135,7 +1135,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.DeleteEventGroup: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 			return ((IInternalTransactServer)TransactServer.GetInstance()).DeleteEventConfiguration(id);
 		}
@@ -1149,7 +1149,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetEventsForGroup: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
         	ITransactEventConfiguration transactEventConfiguration = TransactServer.GetInstance().EventConfigurations.Find(groupID);
     		List<WSTransactEvent> retVal = new List<WSTransactEvent>();
@@ -1169,7 +1169,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetGroupsForEvent: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
     		List<WSTransactEventGroup> retVal = new List<WSTransactEventGroup>();
     		foreach (ITransactEventConfiguration transactEventConfiguration in TransactServer.GetInstance().EventConfigurations)
@@ -1194,7 +1194,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetSourcesForGroup: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
     		List<WSTransactSource> retVal = new List<WSTransactSource>();
     		foreach (ITransactSource transactSource in TransactServer.GetInstance().Sources)
@@ -1222,7 +1222,7 @@ namespace VideoOS.Transact.TransactService
 			if (!ValidateToken(token))
 			{
 				TransactLogger.LogDebug("WebService.GetEventGroupIdsForSource: token invalid");
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
 
 			List<Guid> retVal = TransactServer.GetInstance().GetEventGroupIdsForSource(sourceId);
@@ -1234,7 +1234,7 @@ namespace VideoOS.Transact.TransactService
     	{
     		if (!ValidateToken(token))
 			{
-				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.InvalidToken, token));
+				throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
 			}
     		return ((IInternalTransactServer) TransactServer.GetInstance()).SendGenericEvent(eventId, host, port, commType);
     	}

@@ -61,7 +61,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetSources: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -96,7 +96,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetSourceState: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -146,7 +146,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetLiveLines: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -188,7 +188,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetLinesBeforeTime: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -230,7 +230,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetLinesAfterTime: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -272,7 +272,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetLinesBeforeID: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -311,7 +311,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetLinesAfterID: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -351,7 +351,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetData: token invalid");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.TokenNotValid,token));
+					new WSTransactFault(WSTransactFaultState.Token,token));
 				throw fex;
 			}
 
@@ -360,7 +360,7 @@ namespace VideoOS.Transact.TransactService
 			{
 				TransactLogger.LogDebug("WebService.GetData: not select statement");
 				FaultException<WSTransactFault> fex = new FaultException<WSTransactFault>(
-					new WSTransactFault(WSTransactFaultState.QueryIsNotASelectOnEncrypted,query));
+					new WSTransactFault(WSTransactFaultState.BadParameter,query));
 				throw fex;
 			}
 

@@ -1,0 +1,1 @@
+-- Update of an earlier database version: a database made by these scripts is current, nothing to do.

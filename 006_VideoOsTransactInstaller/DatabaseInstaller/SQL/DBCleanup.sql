@@ -1,0 +1,1 @@
+-- Clean-up after an update: a database made by these scripts holds nothing to clean up.

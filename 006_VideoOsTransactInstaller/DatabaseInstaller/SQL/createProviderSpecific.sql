@@ -1,0 +1,8 @@
+-- Objects of the bundled provider plug-ins. The GenericXml plug-in keeps the XML and data of
+-- each line it stores (its own DbUpdate.sql creates the same table when it is missing).
+CREATE TABLE IF NOT EXISTS dbo.GenericXmlInfo (
+    TransactionLineId integer NOT NULL CONSTRAINT PK_GenericXmlInfo PRIMARY KEY
+        REFERENCES dbo.transaction_lines (id) ON DELETE CASCADE,
+    Xml text,
+    Data bytea
+);

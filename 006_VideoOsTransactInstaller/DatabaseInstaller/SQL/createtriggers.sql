@@ -1,0 +1,1 @@
+-- The database needs no triggers: the foreign keys in createtables.sql cascade the deletes.

@@ -1,0 +1,2 @@
+-- Drops the table of the GenericXml plug-in.
+DROP TABLE IF EXISTS dbo.GenericXmlInfo;
