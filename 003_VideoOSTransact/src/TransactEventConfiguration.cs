@@ -324,17 +324,18 @@ namespace VideoOS.Transact
         private object ParseSubMatchDefinition(List<object> parts)
         {
             // Evaluates strictly left to right with no precedence: true OR false AND false becomes
-            // (true OR false) AND false, which is false. NOT applies only to the value right after
-            // it, at the front of the list.
+            // (true OR false) AND false, which is false. NOT applies to the value right after it,
+            // wherever it stands, before AND and OR are taken.
             while (parts.Count > 1)
             {
-                if (parts[0] as string == "NOT")
+                int not = parts.LastIndexOf("NOT");
+                if (not >= 0 && not + 1 < parts.Count)
                 {
-                    bool part1 = (bool) parts[1];
+                    bool part1 = (bool) parts[not + 1];
 
-                    parts.RemoveAt(0);
-                    parts.RemoveAt(0);
-                    parts.Insert(0, !part1);
+                    parts.RemoveAt(not);
+                    parts.RemoveAt(not);
+                    parts.Insert(not, !part1);
                 }
                 else if (parts[1] as string == "AND")
                 {
