@@ -100,10 +100,10 @@ namespace VideoOS.Transact.ClientAdmin
             _newMasterGroupBox.Location = new Point(8, 214);
             _newMasterGroupBox.Size = new Size(504, 110);
             _newMasterGroupBox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            AddField(_newMasterGroupBox, "Host:", _hostTextBox, 12, 20, 200);
-            AddField(_newMasterGroupBox, "Port:", _portTextBox, 290, 20, 80);
-            AddField(_newMasterGroupBox, "Service name:", _serviceNameTextBox, 12, 50, 200);
-            AddField(_newMasterGroupBox, "Protocol:", _protocolComboBox, 290, 50, 80);
+            AddField(_newMasterGroupBox, "Host:", _hostTextBox, 12, 20, 180);
+            AddField(_newMasterGroupBox, "Port:", _portTextBox, 300, 20, 80);
+            AddField(_newMasterGroupBox, "Service name:", _serviceNameTextBox, 12, 50, 180);
+            AddField(_newMasterGroupBox, "Protocol:", _protocolComboBox, 300, 50, 80);
             _protocolComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             _protocolComboBox.Items.AddRange(new object[] { _httpProtocol, _netTcpProtocol });
             _hostTextBox.TextChanged += new System.EventHandler(_newMaster_TextChanged);
@@ -122,7 +122,6 @@ namespace VideoOS.Transact.ClientAdmin
             _notifyLabel.Location = new Point(8, 330);
             _notifyLabel.Size = new Size(504, 44);
             _notifyLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            _notifyLabel.Text = _resourceManager.GetString("RemotingAdmin.NotifyMasterShort");
 
             Controls.Add(_mastersListView);
             Controls.Add(_deleteButton);
@@ -140,8 +139,8 @@ namespace VideoOS.Transact.ClientAdmin
             Label label = new Label();
             label.Text = caption;
             label.Location = new Point(left, top + 3);
-            label.Size = new Size(78, 18);
-            field.Location = new Point(left + 80, top);
+            label.Size = new Size(88, 18);
+            field.Location = new Point(left + 90, top);
             field.Size = new Size(width, 20);
             parent.Controls.Add(label);
             parent.Controls.Add(field);
@@ -174,6 +173,7 @@ namespace VideoOS.Transact.ClientAdmin
                 _portTextBox.Text = TransactGlobals.TransactSOAPServicePort;
                 _serviceNameTextBox.Text = TransactGlobals.TransactSOAPAdminServiceName;
                 _protocolComboBox.SelectedItem = _netTcpProtocol.Equals(TransactGlobals.WebserviceProtocol) ? _netTcpProtocol : _httpProtocol;
+                _notifyLabel.Text = _resourceManager.GetString("RemotingAdmin.NotifyMasterShort");
             }
             catch (Exception e)
             {

@@ -33,12 +33,15 @@ namespace VideoOS.Transact
         public abstract bool Stop();
 
         /// <summary>
-        /// Add a source; while the server runs the listener is started for it.
+        /// Add a source; while the server runs the listener is started for it. A source the listener
+        /// already holds (providers add it when they create its listener) is added already.
         /// </summary>
         public virtual bool AddSource(ITransactSource source)
         {
-            if (source == null || _sources.Contains(source))
+            if (source == null)
                 return false;
+            if (_sources.Contains(source))
+                return true;
             _sources.Add(source);
             if (_provider != null && _provider.Server != null && _provider.Server.Running)
                 return Start();

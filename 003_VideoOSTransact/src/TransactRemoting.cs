@@ -130,7 +130,8 @@ namespace VideoOS.Transact
 				IServerChannelSinkProvider serverSinkProvider;
 				if (channelType == HTTP_CHANNELTYPE)
 				{
-					serverSinkProvider = new SoapServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
+					// Binary messages on HTTP too: Mono's SOAP formatter cannot read back the DateTime arguments of the reader
+					serverSinkProvider = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
 				}
 				else
 				{
@@ -148,12 +149,15 @@ namespace VideoOS.Transact
 				var properties = new Hashtable();
 
 				properties["port"] = int.Parse(portNumber);
+				// the objects handed out name the server by its Remoting host setting, not by an address the runtime picks
+				properties["machineName"] = GetRemotingHost();
 
 				IChannel channel = null;
 				if (channelType == HTTP_CHANNELTYPE)
 				{
 					properties["timeout"] = "1000";
-					channel = new HttpChannel(properties, null, serverSinkProvider);
+					// calls that this process makes through the channel use binary messages as well
+					channel = new HttpChannel(properties, new BinaryClientFormatterSinkProvider(), serverSinkProvider);
 				}
 				else
 				{
@@ -236,7 +240,8 @@ namespace VideoOS.Transact
 
 			if (channelType == HTTP_CHANNELTYPE)
 			{
-				IClientChannelSinkProvider clientSinkProvider = new SoapClientFormatterSinkProvider();
+				// Binary messages, as the server's HTTP channel expects
+				IClientChannelSinkProvider clientSinkProvider = new BinaryClientFormatterSinkProvider();
 				clientSinkProvider.Next = new UrlClientSinkProvider();
 				channel = new HttpClientChannel(channelToUse, clientSinkProvider);
 				ChannelServices.RegisterChannel(channel, false);

@@ -1654,7 +1654,7 @@ namespace VideoOS.Transact
                         {
                             foreach (ITransactSource source in sources)
                             {
-                                foreach (ITransactEventConfiguration eventConfig in source.EventConfigurations)
+                                foreach (ITransactEventConfiguration eventConfig in source.EventConfigurations.ToArray())
                                 {
                                     if (eventConfig.Id.Equals(id))
                                     {

@@ -41,6 +41,13 @@ namespace VideoOS.Transact
             {
                 requestHeaders[UrlHeader] = _url;
                 _next.ProcessMessage(msg, requestHeaders, requestStream, out responseHeaders, out responseStream);
+                // Read the reply here and close its stream: Mono's binary formatter leaves it open,
+                // which keeps the HTTP connection taken until the client runs out of connections
+                MemoryStream reply = new MemoryStream();
+                responseStream.CopyTo(reply);
+                responseStream.Close();
+                reply.Position = 0;
+                responseStream = reply;
             }
 
             public void AsyncProcessRequest(IClientChannelSinkStack sinkStack, IMessage msg, ITransportHeaders headers, Stream stream)

@@ -161,9 +161,8 @@ namespace VideoOS.Transact.COMInterface
 
         public bool StartTransactClientAdmin()
         {
-            // Application.ExecutablePath is the host executable's file path, not its folder, so
-            // Combine appends the admin exe name after the host file name.
-            var path = Path.Combine(Application.ExecutablePath, VersionConstants.AdministratorAppName + ".exe");
+            // The administration program is installed beside this library, not beside the COM host.
+            var path = Path.Combine(Path.GetDirectoryName(typeof(RetailCOMInterface).Assembly.Location), VersionConstants.AdministratorAppName + ".exe");
             return TransactUtil.StartRegisteredApplication(path, true);
         }
 

@@ -11,7 +11,6 @@ using System.Security.Principal;
 using System.Threading;
 using VideoOS.Transact.Data;
 using VideoOS.Transact.Util;
-using VideoOS.Transact.Util.Configuration;
 using System.Windows.Forms;
 
 using System.Collections.Generic;

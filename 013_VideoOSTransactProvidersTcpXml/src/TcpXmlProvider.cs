@@ -88,7 +88,7 @@ namespace VideoOS.Transact.Providers.TcpXml
 			// Register the provider
 			bool success = base.Register();
 
-			if (success && status == TransactProviderRegistrationStatus.Initial)
+			if (success && status == TransactProviderRegistrationStatus.NotRegistered)
 			{
 				// Try to create default configuation
 				Guid configId = Guid.Empty;

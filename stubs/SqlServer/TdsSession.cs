@@ -240,7 +240,8 @@ namespace SqlServerStandIn
                 // A byte 0x80/0xFF would start a further batched RPC: only the first is served.
                 while (b.BaseStream.Position < m.Length && m[b.BaseStream.Position] < 0x80)
                 {
-                    string parameterName = Encoding.Unicode.GetString(b.ReadBytes(b.ReadByte() * 2)).TrimStart('@');
+                    // SQL Server compares names without trailing blanks: "@EventId " names @EventId.
+                    string parameterName = Encoding.Unicode.GetString(b.ReadBytes(b.ReadByte() * 2)).TrimStart('@').TrimEnd();
                     b.ReadByte(); // status flags: output parameters get no value back
                     NpgsqlParameter parameter = ReadValue(b);
                     parameter.ParameterName = parameterName;

@@ -450,20 +450,18 @@ LANGUAGE sql AS $$
 $$;
 
 GO
--- Reader: up to maxlines lines of a source from a time on (maxlines > 0), or the last
--- -maxlines lines up to that time (maxlines < 0); ordered by time.
+-- Reader: up to maxlines lines of a source from a time on (maxlines > 0, ascending), or
+-- -maxlines lines up to that time (maxlines < 0, nearest first; the reader turns them round).
 CREATE OR REPLACE FUNCTION dbo.mst_sp_FetchLinesFromTime(sourceid uuid, fromtime timestamp, maxlines integer)
 RETURNS TABLE(transactionid integer, sourceid uuid, lineid integer, linenumber integer, linetime timestamp,
     linetype text, receipttext text)
 LANGUAGE sql AS $$
-    SELECT * FROM (
-        SELECT l.transactionid, l.sourceid, l.id, l.linenumber, l.linetime, l.linetype, l.receipttext
-        FROM dbo.transaction_lines l
-        WHERE l.sourceid = $1 AND CASE WHEN $3 >= 0 THEN l.linetime >= $2 ELSE l.linetime <= $2 END
-        ORDER BY CASE WHEN $3 >= 0 THEN l.linetime END, CASE WHEN $3 >= 0 THEN l.id END,
-                 l.linetime DESC, l.id DESC
-        LIMIT abs($3)) x
-    ORDER BY 5, 3;
+    SELECT l.transactionid, l.sourceid, l.id, l.linenumber, l.linetime, l.linetype, l.receipttext
+    FROM dbo.transaction_lines l
+    WHERE l.sourceid = $1 AND CASE WHEN $3 >= 0 THEN l.linetime >= $2 ELSE l.linetime <= $2 END
+    ORDER BY CASE WHEN $3 >= 0 THEN l.linetime END, CASE WHEN $3 >= 0 THEN l.id END,
+             l.linetime DESC, l.id DESC
+    LIMIT abs($3);
 $$;
 
 GO

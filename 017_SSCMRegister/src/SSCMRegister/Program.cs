@@ -355,7 +355,7 @@ namespace SSCMRegister
         private static void ShowHelp()
         {
             Console.WriteLine("Incorrect Parameters");
-            Environment.ExitCode = 1;
+            Environment.Exit(1);
         }
 
         static void InstallComponentSSCMSystem(
