@@ -10,4 +10,7 @@ export MONO_EVENTLOG_TYPE="local:$PWD/out/test-data/eventlog"
 mkdir -p "$MONO_REGISTRY_PATH" "${MONO_EVENTLOG_TYPE#local:}"
 dotnet build Transact.sln -nologo -v q
 stubs/SqlServer/start.sh
-dotnet test tests/Transact.Tests/Transact.Tests.csproj --no-build -nologo
+# Windows of the programs under test need an X display: a virtual one when none is set.
+run=""
+[ -n "${DISPLAY:-}" ] || run="xvfb-run -a"
+$run dotnet test tests/Transact.Tests/Transact.Tests.csproj --no-build -nologo

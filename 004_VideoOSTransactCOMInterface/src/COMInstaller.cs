@@ -67,9 +67,9 @@ namespace VideoOS.Transact.COMInterface
 			// GacUtil and the modules are expected in the folder this installer assembly was
 			// loaded from.
 			string curFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			string gacutil = Path.Combine(curFolder, @"DotNetTools\GacUtil.exe");
-			// Quoted so install folders containing spaces reach the process as one argument.
-			string filePath = @"""" + gacutil + @"""";
+			string gacutil = Path.Combine(Path.Combine(curFolder, "DotNetTools"), "GacUtil.exe");
+			// Unquoted: the process start takes the file name whole, spaces and all.
+			string filePath = gacutil;
 
 			if (action != GacAction.Uninstall)
 			{

@@ -382,43 +382,9 @@ namespace VideoOs.Transact.Installer
         /// <param name="sid">String format of the SID of the reference user. ie. S-1-5-18</param>
         public static string GetStandardWindowsUserName(string sid)
         {
-            IntPtr pSid = IntPtr.Zero; // security service output block pointer
-            int cchName = 0;
-            int cchReferencedDomainName = 0;
-            int peUse;
-            StringBuilder referencedDomainName = new StringBuilder();
-            int error = 0;
-            StringBuilder name = new StringBuilder();
-
-            // Convert the sid to a security ID that is used to query the system for attributes
-            if (!NativeMethods.ConvertStringSidToSid(sid, ref pSid))
-            {
-                error = Marshal.GetLastWin32Error();
-                // The SID block is freed on every exit path, including both failure throws.
-                Marshal.FreeHGlobal(pSid);
-                throw new Exception(new Win32Exception(error).Message);
-            }
-
-            // Make the system call to convert to attributes
-            bool success = NativeMethods.LookupAccountSid(null, pSid, name, ref cchName
-                            , referencedDomainName, ref cchReferencedDomainName, out peUse);
-
-            // Make the call to get the names back
-            referencedDomainName = new StringBuilder(cchReferencedDomainName);
-            name = new StringBuilder(cchName);
-            // Second call fills buffers sized from the first call, so the two calls must stay in
-            // this order.
-            success = NativeMethods.LookupAccountSid(null, pSid, name, ref cchName
-                            , referencedDomainName, ref cchReferencedDomainName, out peUse);
-            if (!success)
-            {
-                error = Marshal.GetLastWin32Error();
-                Marshal.FreeHGlobal(pSid);
-                throw new Exception(new Win32Exception(error).Message);
-            }
-
-            Marshal.FreeHGlobal(pSid);
-            return referencedDomainName.ToString() + "\\" + name.ToString();
+            // The managed lookup gives the same name as the advapi32 calls and also runs where
+            // advapi32 is not there (Mono on Linux); an unknown SID throws.
+            return new System.Security.Principal.SecurityIdentifier(sid).Translate(typeof(System.Security.Principal.NTAccount)).Value;
         }
 
         protected override void Dispose(bool disposing)

@@ -276,6 +276,20 @@ namespace VideoOS.Transact.Providers.GenericXml
       return result;
     }
 
+    // fetch the Xsd of a configuration from the db (null when it has none)
+    internal static string FetchXsd(Guid configurationId)
+    {
+      TransactDbParameter p_configurationId = new TransactDbParameter("ConfigurationId", configurationId);
+      TransactDbParameter[] paramCollection = new TransactDbParameter[] { p_configurationId };
+      TransactDbHandler handler = new TransactDbHandler();
+
+      SqlCommand cmd = handler.CreateTextCommand(_fetchXsdStmt, paramCollection);
+      DataSet result = handler.ExecuteFetch(cmd);
+      if (result == null || result.Tables.Count < 1 || result.Tables[0].Rows.Count < 1) return null;
+
+      return result.Tables[0].Rows[0][0] as string;
+    }
+
     /// <summary>
     /// Fetch data for display in UI
     /// </summary>

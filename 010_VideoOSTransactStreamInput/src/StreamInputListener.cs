@@ -118,9 +118,9 @@ namespace VideoOS.Transact.StreamInput
         {
             get
             {
-                // A missing or unknown search method falls back to RegularExpression, so masks are
-                // then converted from wildcards.
-                MaskPatternMethod res = MaskPatternMethod.RegularExpression;
+                // A missing or unknown search method falls back to Wildcards, as in the editor, so
+                // masks are then converted from wildcards.
+                MaskPatternMethod res = MaskPatternMethod.Wildcards;
                 try
                 {
                     if (ConfigProps != null)
@@ -131,7 +131,7 @@ namespace VideoOS.Transact.StreamInput
                 }
                 catch
                 {
-                    res = MaskPatternMethod.RegularExpression;
+                    res = MaskPatternMethod.Wildcards;
                 }
                 return res;
             }
@@ -208,14 +208,15 @@ namespace VideoOS.Transact.StreamInput
         }
 
         /// <summary>
-        /// In regular expression mode the configured mask is a wildcard pattern, so "*" and "?" are
-        /// converted first; other methods keep the text, such as event GUID lists, unchanged.
+        /// In wildcard mode the configured mask is a wildcard pattern, so "*" and "?" are converted
+        /// first, as the editor does; other methods keep the text, such as regular expressions and
+        /// event GUID lists, unchanged.
         /// </summary>
         private string RealMask(string mask)
         {
             string res = "";
             MaskPatternMethod searchMethod = SearchMethod;
-            if (searchMethod == MaskPatternMethod.RegularExpression)
+            if (searchMethod == MaskPatternMethod.Wildcards)
             {
                 // Convert * and ? in pattern
                 res = WildCardRegEx.WildcardToRegex(mask);

@@ -76,7 +76,8 @@ namespace VideoOS.Transact.Providers.TcpXml
 					//Store the document in the database
 					_dbStore.StoreData(currentDataString, _timeStampXml);
 				}
-
+				// A read may bring more than one document: the rest are handled now, not at the next read.
+				HandleInput(new byte[0]);
 			} 
 			catch (Exception e)
 			{

@@ -99,9 +99,9 @@ namespace TrayApplication
                             // {1} of the PortProcess format.
                             string processName = Utils.GetProcessMainWindowTitleByPID(connection.dwProcessId);
                             string processPath = Utils.GetProcessMainModuleFileNameByPID(connection.dwProcessId);
-                            String format = TrayApplication.resources.resources.PortProcess;
+                            String format = global::TrayApplication.resources.resources.PortProcess;
                             String portProcessInfo = String.Format(format, processName, processPath);
-                            String portProcessFailure = TrayApplication.resources.resources.PortFailure;
+                            String portProcessFailure = global::TrayApplication.resources.resources.PortFailure;
                             MessageBox.Show(portProcessInfo, portProcessFailure, MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return false;
                         }
@@ -111,7 +111,7 @@ namespace TrayApplication
                 
                 // Reached when no row matches or the scan throws, so the user still gets the
                 // generic start failure.
-                MessageBox.Show(TrayApplication.resources.resources.StartServiceFailed, "XProtect Transact");
+                MessageBox.Show(global::TrayApplication.resources.resources.StartServiceFailed, "XProtect Transact");
                 return false;
             }
             return true;
@@ -123,7 +123,7 @@ namespace TrayApplication
             // configuration form then leaves the settings untouched.
             if (status != ServiceStatus.Stopped)
             {
-                MessageBox.Show(TrayApplication.resources.resources.StopServiceFailed, "XProtect Transact");
+                MessageBox.Show(global::TrayApplication.resources.resources.StopServiceFailed, "XProtect Transact");
                 return false;
             }
             return true;

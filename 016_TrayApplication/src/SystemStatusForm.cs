@@ -90,10 +90,9 @@ namespace TrayApplication
                     serverTreeNode.Name = source.Id.ToString();
                     serverTreeNode.Text = source.Name;
                     serverTreeNode.ForeColor = GetSourceStateColor(state);
-                    // Only Connected gets the accept icon at index 3; every other state, e.g.
-                    // StartingStreams, gets the cancel icon at index 4, and StartingStreams is
-                    // also drawn red.
-                    serverTreeNode.ImageIndex = state == WSTransactSourceState.Connected ? 3 : 4;
+                    // Only Running gets the accept icon at index 3; every other state, e.g.
+                    // Disabled, gets the cancel icon at index 4, and Disabled is also drawn red.
+                    serverTreeNode.ImageIndex = state == WSTransactSourceState.Running ? 3 : 4;
                     serverTreeNode.SelectedImageIndex = serverTreeNode.ImageIndex;
                     treeNode.Nodes.Add(serverTreeNode);
                 }
@@ -105,23 +104,23 @@ namespace TrayApplication
         }
 
         /// <summary>
-        /// Maps the state to a text colour: Connected green, Disconnecting blue, StartingStreams
-        /// red, and Created or any other state black.
+        /// Maps the state to a text colour: Running green, Suspended blue, Disabled red, and
+        /// Undefined or any other state black.
         /// </summary>
         private Color GetSourceStateColor(WSTransactSourceState state)
         {
             switch (state)
             {
-                case WSTransactSourceState.Disconnecting:
+                case WSTransactSourceState.Suspended:
                     return System.Drawing.Color.Blue;
 
-                case WSTransactSourceState.Connected:
+                case WSTransactSourceState.Running:
                     return System.Drawing.Color.Green;
 
-                case WSTransactSourceState.StartingStreams:
+                case WSTransactSourceState.Disabled:
                     return System.Drawing.Color.Red;
 
-                case WSTransactSourceState.Created:
+                case WSTransactSourceState.Undefined:
                     return System.Drawing.Color.Black;
 
                 default:

@@ -96,6 +96,9 @@ namespace TrayApplication
             ShowInTaskbar = false; // Remove from taskbar.
 
             base.OnLoad(e);
+            // Mono maps the window after OnLoad returns, so the hiding is done again once the
+            // message loop runs.
+            BeginInvoke(new MethodInvoker(Hide));
 
             // Setting Enabled before Interval and AutoReset starts the timer with the default
             // interval until these lines run. The Start call below leaves an already running timer
@@ -226,32 +229,28 @@ namespace TrayApplication
         }
 
         /// <summary>
-        /// Relaunches this same executable elevated through the shell's "runas" verb with a
-        /// command-line switch. The tray itself stays unelevated. The service is started by the
-        /// relaunched process, and the next poll shows the result.
+        /// Relaunches this same executable (its assembly, not the runtime that hosts it) with a
+        /// command-line switch; Mono has no elevation verb, so it runs as the tray's user. The
+        /// service is started by the relaunched process, and the next poll shows the result.
         /// </summary>
         private void StartService(object sender, EventArgs e)
         {
             Process process = new Process();
-            process.StartInfo.FileName = Process.GetCurrentProcess().MainModule.FileName;
+            process.StartInfo.FileName = Application.ExecutablePath;
             process.StartInfo.Arguments = "-startservice";
             process.StartInfo.UseShellExecute = true;
-            process.StartInfo.Verb = "runas";
-            // If the user declines the elevation prompt, this throws Win32Exception, which is not
-            // caught here.
             process.Start();
         }
 
         /// <summary>
-        /// Mirrors StartService with the stop switch; the same elevation rules apply.
+        /// Mirrors StartService with the stop switch.
         /// </summary>
         private void StopService(object sender, EventArgs e)
         {
             Process process = new Process();
-            process.StartInfo.FileName = Process.GetCurrentProcess().MainModule.FileName;
+            process.StartInfo.FileName = Application.ExecutablePath;
             process.StartInfo.Arguments = "-stopservice";
             process.StartInfo.UseShellExecute = true;
-            process.StartInfo.Verb = "runas";
             process.Start();
         }
 

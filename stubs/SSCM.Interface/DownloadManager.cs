@@ -93,7 +93,7 @@ namespace SSCM.Interface
         {
             XmlDocument register = Load();
             if (Find(register, "system", systemName) == null)
-                return new Result(false, "", "System not registered: " + systemName, "");
+                return new Result(false, "", "Not registered: system " + systemName, "");
             XmlElement page = Entry(register, "page", systemName + "|" + name,
                 "system", systemName, "name", name, "file", fileName, "path", downloadpagePath);
             AddTexts(page, "header", localisedHeaders);
