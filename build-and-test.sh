@@ -7,6 +7,7 @@ export MONO_IOMAP=all
 # The tests keep their settings (Mono's registry) and event log in folders of their own.
 export MONO_REGISTRY_PATH="$PWD/out/test-data/registry"
 export MONO_EVENTLOG_TYPE="local:$PWD/out/test-data/eventlog"
+rm -rf "$PWD/out/test-data"
 mkdir -p "$MONO_REGISTRY_PATH" "${MONO_EVENTLOG_TYPE#local:}"
 dotnet build Transact.sln -nologo -v q
 stubs/SqlServer/start.sh

@@ -125,10 +125,12 @@ namespace VideoOs.Transact.ClientAdmin
                 string message = VideoOs.Transact.ClientAdmin.resources.resources.Event_AlreadyExist;
                 string caption = VideoOs.Transact.ClientAdmin.resources.resources.Event_ErrorTitle;                
                 MessageBox.Show(message, caption);
-                // Overrides the OK button's DialogResult so the dialog stays open after the
-                // message.
+                // The dialog stays open after the message. The button carries no DialogResult,
+                // since Mono closes a modal form as soon as one is set.
                 this.DialogResult = DialogResult.None;
             }
+            else
+                this.DialogResult = DialogResult.OK;
         }
 
         private void _searchTypeComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -200,10 +202,10 @@ namespace VideoOs.Transact.ClientAdmin
                         // Simple wraps the pattern in asterisks, so it matches anywhere; "ab"
                         // becomes "*ab*" before conversion.
                         case "Simple":
-                            if (_caseSensitiveCheckBox.Checked)
+                            if (!_caseSensitiveCheckBox.Checked)
                             {
-                                // With the flag set only the pattern is upper-cased; the test text
-                                // is not, so a lower-case test text will not match.
+                                // Without the flag the pattern and the test text are both compared
+                                // upper-cased, as the server matches lines.
                                 regexString = regexString.ToUpper();
                             }
                             regexString = VideoOS.Transact.StreamInput.WildCardRegEx.WildcardToRegex("*" + regexString + "*");
@@ -211,7 +213,7 @@ namespace VideoOs.Transact.ClientAdmin
                             break;
 
                         case "Exact":
-                            if (_caseSensitiveCheckBox.Checked)
+                            if (!_caseSensitiveCheckBox.Checked)
                             {
                                 regexString = regexString.ToUpper();
                             }
@@ -222,7 +224,7 @@ namespace VideoOs.Transact.ClientAdmin
                             break;
 
                         case "Wildcards":
-                            if (_caseSensitiveCheckBox.Checked)
+                            if (!_caseSensitiveCheckBox.Checked)
                             {
                                 regexString = regexString.ToUpper();
                             }
@@ -251,7 +253,7 @@ namespace VideoOs.Transact.ClientAdmin
                     bool matches = false;
                     if (regex != null)
                     {
-                        System.Text.RegularExpressions.Match match = regex.Match(_checkStringTextBox.Text);
+                        System.Text.RegularExpressions.Match match = regex.Match(_caseSensitiveCheckBox.Checked || (string)_searchTypeComboBox.SelectedItem == "Regex" ? _checkStringTextBox.Text : _checkStringTextBox.Text.ToUpper());
                         matches = match.Success;
                     }
 
@@ -331,7 +333,6 @@ namespace VideoOs.Transact.ClientAdmin
             // _okButton
             // 
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.UseVisualStyleBackColor = true;
             this._okButton.Click += new System.EventHandler(this._okButton_Click);

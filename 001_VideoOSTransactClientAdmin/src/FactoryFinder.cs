@@ -20,15 +20,15 @@ namespace VideoOS.Transact.ClientAdmin
         #region Internal properties
         internal static ICollection Factories
         {
-            // Each read scans the executable's folder for *.dll plugins again, and any exception
-            // during loading makes the result null instead of propagating.
+            // Each read scans the Providers folder of the installation, where the server also
+            // loads the provider plugins from, for *.dll plugins again, and any exception during
+            // loading makes the result null instead of propagating.
             get
             {
                 try
                 {
                     //Prepare possible admin plugins
-                    PluginManager.LoadFromFolder(System.IO.Path.GetDirectoryName(Assembly
-                                 .GetExecutingAssembly().Location),
+                    PluginManager.LoadFromFolder(System.IO.Path.Combine(VideoOS.Transact.Util.TransactGlobals.AdminPathFull, "Providers"),
                                                  @"*.dll", typeof(IConfigUIFactory), false, false, true);
                     _factories = PluginManager.LoadedPlugins;
                 }

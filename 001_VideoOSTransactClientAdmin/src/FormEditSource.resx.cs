@@ -764,12 +764,15 @@ namespace VideoOs.Transact.ClientAdmin
         {
             while (parts.Count > 1)
             {
-                if (parts[0] as string == "NOT")
+                int not = parts.LastIndexOf("NOT");
+                if (not >= 0 && not + 1 < parts.Count)
                 {
-                    bool result = (bool)parts[1];
-                    parts.RemoveAt(0);
-                    parts.RemoveAt(0);
-                    parts.Insert(0, result);
+                    // NOT may stand anywhere, as the server takes it. Only the form is checked
+                    // here (every group counts as true), so NOT keeps its operand's value.
+                    bool result = (bool)parts[not + 1];
+                    parts.RemoveAt(not);
+                    parts.RemoveAt(not);
+                    parts.Insert(not, result);
                 }
                 else if (parts[1] as string == "AND")
                 {

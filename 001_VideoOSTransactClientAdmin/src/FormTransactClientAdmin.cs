@@ -105,6 +105,10 @@ namespace VideoOS.Transact.ClientAdmin
         [STAThread]
         static void Main(string[] args)
         {
+            // Mono's web requests hand their completion to the calling thread's synchronization
+            // context; a web service call made on the UI thread blocks that thread, so with the
+            // Forms context installed it waits forever. Without one they complete on the pool.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             ResourceManager resourceManager = new ResourceManager("VideoOS.Transact.ClientAdmin.resources.resources", System.Reflection.Assembly.GetExecutingAssembly());
 
             //validate the Transact License
@@ -166,6 +170,10 @@ namespace VideoOS.Transact.ClientAdmin
 
         private static void OnAppIdle(object sender, System.EventArgs e)
         {
+            // Mono raises Idle for the splash thread's message loop too; only the main form's
+            // loop (the one thread that is not a background thread) closes the splash.
+            if (System.Threading.Thread.CurrentThread.IsBackground)
+                return;
             // Unhooks itself so the splash is closed only once, not on every later idle event.
             Application.Idle -= new System.EventHandler(OnAppIdle);
             Splasher.Close();

@@ -14,6 +14,8 @@ namespace VideoOs.Transact.ClientAdmin
     {
         static SplashForm MySplashForm;
         static Thread MySplashThread;
+        // Set once the splash is on screen (or failed to open).
+        static readonly ManualResetEvent MySplashShown = new ManualResetEvent(false);
 
         /// <summary>
         /// The splash form runs its own message loop on this thread, so it keeps painting while the
@@ -21,8 +23,16 @@ namespace VideoOs.Transact.ClientAdmin
         /// </summary>
         static void ShowThread()
         {
-            MySplashForm = new SplashForm();
-            Application.Run(MySplashForm);
+            try
+            {
+                MySplashForm = new SplashForm();
+                MySplashForm.Shown += delegate { MySplashShown.Set(); };
+                Application.Run(MySplashForm);
+            }
+            finally
+            {
+                MySplashShown.Set();
+            }
         }
 
         static public void Show() {
@@ -35,6 +45,9 @@ namespace VideoOs.Transact.ClientAdmin
             MySplashThread.IsBackground = true;
             MySplashThread.SetApartmentState(ApartmentState.STA);
             MySplashThread.Start();
+            // The UI thread goes on once the splash is up: Mono's drawing library is not safe
+            // for two threads that create their windows and fonts at the same time.
+            MySplashShown.WaitOne();
         }
         static public void Close()
         {

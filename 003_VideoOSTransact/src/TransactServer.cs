@@ -1806,7 +1806,7 @@ namespace VideoOS.Transact
                         ITransactEventConfigurations cs = InternalServer.ConigurationsUsingEvent(id);
                         foreach (ITransactEventConfiguration config in cs)
                         {
-                            config.Events.Remove(evt);
+                            config.Events.Remove(config.Events.Find(id));
                         }
                         Events.Remove(evt);
                     }

@@ -77,10 +77,11 @@ namespace VideoOS.Transact.ProviderManagement
       }
     }
 
-    private static FaultException<WSTransactFault> Fault(WSTransactFaultState state, string message)
+    // a fault that reaches the caller: its code names the state, its reason says why
+    private static FaultException Fault(WSTransactFaultState state, string message)
     {
       TransactLogger.LogDebug("GenericXml: " + message);
-      return new FaultException<WSTransactFault>(new WSTransactFault(state, message), message);
+      return new FaultException(new FaultReason(message), new FaultCode(state.ToString()));
     }
   }
 }

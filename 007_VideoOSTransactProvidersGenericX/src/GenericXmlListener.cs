@@ -2,6 +2,7 @@ namespace VideoOS.Transact.Providers.GenericXml
 {
   using System;
   using System.ServiceModel;
+  using System.ServiceModel.Description;
   using System.Threading;
   using VideoOS.Transact;
   using VideoOS.Transact.Util;
@@ -100,6 +101,14 @@ namespace VideoOS.Transact.Providers.GenericXml
 
       ServiceHost host = new ServiceHost(serviceType, address);
       host.AddServiceEndpoint(contractType, binding, address);
+      // callers are told why a call is refused (the fault's reason)
+      ServiceDebugBehavior debugBehavior = host.Description.Behaviors.Find<ServiceDebugBehavior>();
+      if (debugBehavior == null)
+      {
+        debugBehavior = new ServiceDebugBehavior();
+        host.Description.Behaviors.Add(debugBehavior);
+      }
+      debugBehavior.IncludeExceptionDetailInFaults = true;
       host.Open();
       return host;
     }

@@ -64,7 +64,10 @@ namespace TrayApplication
             {
                 if (createdNew)
                 {
-
+                    // Under Mono, web service calls made on the UI thread (the status and
+                    // configuration windows) wait for continuations posted to that same thread
+                    // and time out, so the UI thread keeps no synchronization context.
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
                     Application.Run(new TrayApplication());

@@ -16,16 +16,18 @@ namespace IpHlpApidotnet
     public static class Utils
     {
         /// <summary>
-        /// Returns the title of the process's main window, or its name when it has no window, or
-        /// an empty string when there is no such process.
+        /// Returns the title of the process's main window, or the name of its program file when it
+        /// has no window, or an empty string when there is no such process.
         /// </summary>
         public static string GetProcessMainWindowTitleByPID(int pid)
         {
             try
             {
-                Process process = Process.GetProcessById(pid);
-                string title = process.MainWindowTitle;
-                return string.IsNullOrEmpty(title) ? process.ProcessName : title;
+                string title = Process.GetProcessById(pid).MainWindowTitle;
+                // Mono answers "null" for a process without a window.
+                if (!string.IsNullOrEmpty(title) && title != "null")
+                    return title;
+                return Path.GetFileNameWithoutExtension(GetProcessMainModuleFileNameByPID(pid));
             }
             catch (Exception)
             {
@@ -52,7 +54,7 @@ namespace IpHlpApidotnet
                     for (int i = 1; i < args.Length; i++)
                     {
                         if (!args[i].StartsWith("-"))
-                            return Path.Combine(ReadLink(proc + "/cwd") ?? "/", args[i]);
+                            return Path.GetFullPath(Path.Combine(ReadLink(proc + "/cwd") ?? "/", args[i]));
                     }
                 }
             }

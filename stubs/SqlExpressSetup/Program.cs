@@ -3,10 +3,12 @@
  * engine is PostgreSQL with the SQL Server stand-in (out/SqlServer/SqlServer.exe) in front of it,
  * so "installing" the instance makes sure both run, makes the login sa with the password given as
  * SAPWD (SQL security), and starts the SQL Browser that tells clients the port of the instance
- * named by INSTANCENAME. The other options of the real setup (accounts, features, -QB /QB) have
- * nothing to do here. Exit code 0 when the instance is ready.
+ * named by INSTANCENAME; it also makes the instance's folder below Program Files, where the
+ * installer looks for old data files. The other options of the real setup (accounts, features,
+ * -QB /QB) have nothing to do here. Exit code 0 when the instance is ready.
  * Settings as for the SQL Server stand-in: SQLSERVER_LISTEN (default 127.0.0.1:14330),
- * SQLSERVER_POSTGRES (default 127.0.0.1:5432).
+ * SQLSERVER_POSTGRES (default 127.0.0.1:5432, a cluster of this machine that psql reaches as the
+ * user postgres).
  */
 using System;
 using System.Collections.Generic;
@@ -54,7 +56,7 @@ namespace SqlExpressSetup
                 }
 
                 // SQL security: the login sa with the given password (a superuser, as sa is).
-                Run("su", "postgres -c 'psql -q -v ON_ERROR_STOP=1 -v pw=\"$SA_PW\"'", password,
+                Run("su", "postgres -c 'psql -q -p " + postgres.Substring(postgres.LastIndexOf(':') + 1) + " -v ON_ERROR_STOP=1 -v pw=\"$SA_PW\"'", password,
                     "SELECT 'CREATE ROLE sa' WHERE NOT EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'sa') \\gexec\n" +
                     "SELECT format('ALTER ROLE sa LOGIN SUPERUSER PASSWORD %L', :'pw') \\gexec\n");
 
@@ -68,6 +70,11 @@ namespace SqlExpressSetup
                     if (!Answers(listen))
                         throw new Exception("The SQL Server stand-in did not start: " + server);
                 }
+
+                // The instance's folder, where the setup puts its data files and where the
+                // installer looks for old ones (none here: the data lives in PostgreSQL).
+                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + Path.DirectorySeparatorChar
+                    + Path.Combine(Path.Combine(Path.Combine("Microsoft SQL Server", "MSSQL.1"), "MSSQL"), "Data"));
 
                 // The SQL Browser, unless one runs already (it holds the browser's UDP port).
                 if (SqlBrowser.PortFree())

@@ -1,10 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Remoting.Channels;
 using System.Text;
 using System.Threading;
 using VideoOS.Transact;
@@ -24,6 +24,7 @@ namespace Transact.Tests
     [Collection("Database")]
     public class EventTests : IClassFixture<EventTests.RunningService>, IDisposable
     {
+        private readonly RunningService _service;
         private readonly DataModel _model;
         private readonly Guid _providerId;
         private readonly TcpListener _tcp = new TcpListener(IPAddress.Loopback, 0);
@@ -31,6 +32,7 @@ namespace Transact.Tests
 
         public EventTests(DatabaseFixture fixture, RunningService service)
         {
+            _service = service;
             _model = service.Model;
             _providerId = fixture.Provider.Id;
             _tcp.Start();
@@ -58,14 +60,14 @@ namespace Transact.Tests
             Assert.Equal(2, _model.GetGroupsForEvent(voidId).Length);
             Assert.Equal("VOID ALARM", Assert.Single(_model.GetEventsForGroup(byTcp)).EventString);
 
-            Line(sourceId, "TOTAL 10.00");
-            Line(sourceId, "item voided");
+            _service.Line(sourceId, "TOTAL 10.00");
+            _service.Line(sourceId, "item voided");
             Assert.Equal("VOID ALARM", ReceiveTcp(5000));
             Assert.Equal("VOID ALARM", ReceiveUdp(5000));
             Assert.Null(ReceiveTcp(500));
 
             Assert.True(_model.DeleteEventGroup(byTcp));
-            Line(sourceId, "VOID");
+            _service.Line(sourceId, "VOID");
             Assert.Equal("VOID ALARM", ReceiveUdp(5000));
             Assert.Null(ReceiveTcp(500));
         }
@@ -78,9 +80,9 @@ namespace Transact.Tests
             Guid alone = NewGroup("Void alone", CommTypes.UDP, "\"Voids\" AND NOT Refunds", "VOID ALONE");
             Guid sourceId = NewSource("Till with combined alarms", voids, refunds, alone);
 
-            Line(sourceId, "VOID 2.00");
+            _service.Line(sourceId, "VOID 2.00");
             Assert.Equal(new[] { "VOID", "VOID ALONE" }, new[] { ReceiveUdp(5000), ReceiveUdp(5000) }.OrderBy(m => m));
-            Line(sourceId, "VOID REFUND 2.00");
+            _service.Line(sourceId, "VOID REFUND 2.00");
             Assert.Equal(new[] { "REFUND", "VOID" }, new[] { ReceiveUdp(5000), ReceiveUdp(5000) }.OrderBy(m => m));
             Assert.Null(ReceiveUdp(500));
         }
@@ -106,10 +108,10 @@ namespace Transact.Tests
             Assert.True(_model.DeleteEvent(voidId));
             Assert.Null(_model.GetEvent(voidId));
             Assert.Equal(refundId, Assert.Single(_model.GetEventsForGroup(group)).Id);
-            Line(sourceId, "ITEM VOIDED");
+            _service.Line(sourceId, "ITEM VOIDED");
             Assert.True(_model.UpdateEvent(new WSTransactEvent(refundId, "Refund to change", "RETURN", "Simple", "RETURN", false)));
-            Line(sourceId, "REFUND 2.00");
-            Line(sourceId, "return 2.00");
+            _service.Line(sourceId, "REFUND 2.00");
+            _service.Line(sourceId, "return 2.00");
             Assert.Equal("RETURN", ReceiveUdp(5000));
             Assert.Null(ReceiveUdp(500));
         }
@@ -135,13 +137,6 @@ namespace Transact.Tests
             Guid id = _model.CreateSource(_providerId, name, Guid.Empty, 7, groupIds.ToList(), new NameValueCollection());
             Assert.NotEqual(Guid.Empty, id);
             return id;
-        }
-
-        /// <summary>Stores a line for the source as the plug-ins do.</summary>
-        private static void Line(Guid sourceId, string text)
-        {
-            ITransactServer server = TransactServer.GetInstance();
-            Assert.True(server.InsertTransactionLine(sourceId, server.InsertTransaction(sourceId), 1, DateTime.Now, TransactReaderLineType.Sale, text) > 0);
         }
 
         private string ReceiveTcp(int timeout)
@@ -172,16 +167,49 @@ namespace Transact.Tests
             }
         }
 
-        /// <summary>The service started behind its licence check as ServiceTests starts it, with the admin client connected.</summary>
+        /// <summary>
+        /// The service started behind its licence check as ServiceTests starts it, but in an application domain
+        /// of its own: a server once stopped does not start again in its domain, and ServiceTests starts and
+        /// stops the main domain's. The admin client connects to it over http.
+        /// </summary>
         public sealed class RunningService : IDisposable
         {
-            private readonly CalbeviaTransactService _service = new CalbeviaTransactService();
+            private readonly AppDomain _domain = AppDomain.CreateDomain("Event tests service", null, AppDomain.CurrentDomain.SetupInformation);
+            private readonly ServiceInDomain _service;
 
             public RunningService()
             {
-                TransactGlobals.AdminPathFull = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
+                _service = (ServiceInDomain)_domain.CreateInstanceAndUnwrap(typeof(ServiceInDomain).Assembly.FullName, typeof(ServiceInDomain).FullName);
+                _service.Start(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out")));
+                Model = new DataModel();
+                Assert.True(Model.Connect());
+            }
+
+            public DataModel Model { get; }
+
+            /// <summary>Stores a line for the source as the plug-ins do.</summary>
+            public void Line(Guid sourceId, string text)
+            {
+                Assert.True(_service.Line(sourceId, text));
+            }
+
+            public void Dispose()
+            {
+                _service.Stop();
+                AppDomain.Unload(_domain);
+            }
+        }
+
+        public sealed class ServiceInDomain : MarshalByRefObject
+        {
+            private readonly CalbeviaTransactService _service = new CalbeviaTransactService();
+
+            public void Start(string installFolder)
+            {
+                TransactGlobals.AdminPathFull = installFolder;
                 try
                 {
+                    // On a thread of its own: Mono's ServiceHost.Open leaves a transaction scope on the opening thread.
                     Thread main = new Thread(_service.Start);
                     main.Start();
                     main.Join();
@@ -190,15 +218,23 @@ namespace Transact.Tests
                 {
                     RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
                 }
-                Model = new DataModel();
-                Assert.True(Model.Connect());
             }
 
-            public DataModel Model { get; }
+            public bool Line(Guid sourceId, string text)
+            {
+                ITransactServer server = TransactServer.GetInstance();
+                return server.InsertTransactionLine(sourceId, server.InsertTransaction(sourceId), 1, DateTime.Now, TransactReaderLineType.Sale, text) > 0;
+            }
 
-            public void Dispose()
+            /// <summary>Stops the service and gives up its Remoting channel, which would otherwise keep its port.</summary>
+            public void Stop()
             {
                 _service.Stop();
+                foreach (IChannel channel in ChannelServices.RegisteredChannels)
+                {
+                    (channel as IChannelReceiver)?.StopListening(null);
+                    ChannelServices.UnregisterChannel(channel);
+                }
             }
         }
     }

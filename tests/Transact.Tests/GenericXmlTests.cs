@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -10,11 +9,9 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using VideoOS.Transact;
-using VideoOS.Transact.AdminClientsUtil;
 using VideoOS.Transact.Data;
 using VideoOS.Transact.TransactService;
 using VideoOS.Transact.Util;
-using VideoOS.Transact.Webservice;
 using Xunit;
 
 namespace Transact.Tests
@@ -149,41 +146,51 @@ namespace Transact.Tests
             private static readonly string InstallFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
 
             private readonly AppDomain _domain;
-            private readonly DataModel _model = new DataModel();
-            private readonly WSTransactProvider _provider;
-            private readonly string _port;
 
             public RunningService()
             {
                 _domain = AppDomain.CreateDomain("Transact service", null, AppDomain.CurrentDomain.SetupInformation);
                 _domain.SetData("installFolder", InstallFolder);
                 _domain.DoCallBack(Start);
-                if (!_model.Connect())
-                {
-                    throw new InvalidOperationException("The service did not start");
-                }
-                _provider = _model.GetProviders().Single(provider => provider.Name == "Generic XML Transact provider");
-                WSTransactConfiguration configuration = _model.GetConfigurationsForProvider(_provider.Id).Single();
-                _port = _model.GetPropertiesForConfiguration(_provider.Id, configuration.Id)["PortNumber"];
-                SourceId = _model.CreateSource(_provider.Id, "Alarm panel", configuration.Id, 30, new List<Guid>(), new NameValueCollection());
-                File.AppendAllText("/tmp/gx/diag.txt", "port=" + _port + " source=" + SourceId + " state=" + _model.GetSourceState(SourceId) + "\n");
-                _domain.SetData("sid", SourceId);
-                _domain.DoCallBack(() => File.AppendAllText("/tmp/gx/diag.txt", "listeners=" + string.Join(";", ((TransactProviderBase)TransactServer.GetInstance().Providers["Generic XML Transact provider"]).Listeners.Values.Cast<ITransactListener>().Select(l => l.GetType() + ":" + l.Sources.Count)) + " srv=" + TransactServer.GetInstance().GetSourceState(TransactServer.GetInstance().Sources.GetById(SourceIdFor())) + "\n"));
+                SourceId = CreateSource("Alarm panel", null);
             }
 
             public Guid SourceId { get; }
-            static Guid SourceIdFor() { return (Guid)AppDomain.CurrentDomain.GetData("sid"); }
 
             public EndpointAddress Address(string service)
             {
-                return new EndpointAddress("http://127.0.0.1:" + _port + "/" + service);
+                return new EndpointAddress("http://127.0.0.1:" + _domain.GetData("port") + "/" + service);
             }
 
-            /// <summary>A source on a configuration of its own, on the same port, with the given XSD.</summary>
+            /// <summary>
+            /// A source added by the server itself (one created through the admin web service stays suspended
+            /// without a licence): on the default configuration, or on one of its own, same port, with the XSD.
+            /// </summary>
             public Guid CreateSource(string name, string xsd)
             {
-                Guid configurationId = _model.CreateConfiguration(_provider.Id, name, new NameValueCollection { { "PortNumber", _port }, { "Xsd", xsd } });
-                return _model.CreateSource(_provider.Id, name, configurationId, 30, new List<Guid>(), new NameValueCollection());
+                _domain.SetData("name", name);
+                _domain.SetData("xsd", xsd);
+                _domain.DoCallBack(AddSource);
+                return (Guid)_domain.GetData("sourceId");
+            }
+
+            private static void AddSource()
+            {
+                AppDomain domain = AppDomain.CurrentDomain;
+                IInternalTransactServer server = TransactServer.GetInstance();
+                ITransactProvider provider = TransactServer.GetInstance().Providers["Generic XML Transact provider"];
+                ITransactSourceConfiguration configuration = provider.Configurations[0];
+                string name = (string)domain.GetData("name"), xsd = (string)domain.GetData("xsd");
+                Guid configurationId = configuration.Id;
+                if (xsd != null)
+                {
+                    Properties properties = new Properties();
+                    properties["PortNumber"] = configuration.Properties["PortNumber"];
+                    properties["Xsd"] = xsd;
+                    configurationId = server.InsertConfiguration(provider.Id, name, properties);
+                }
+                domain.SetData("port", configuration.Properties["PortNumber"]);
+                domain.SetData("sourceId", server.InsertSource(provider.Id, name, configurationId, 30, new List<Guid>(), new Properties()));
             }
 
             private static void Start()
@@ -202,7 +209,6 @@ namespace Transact.Tests
                     RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
                 }
                 AppDomain.CurrentDomain.SetData("service", service);
-                File.AppendAllText("/tmp/gx/diag.txt", "running=" + TransactServer.GetInstance().Running + " providers=" + string.Join(",", TransactServer.GetInstance().Providers.Cast<ITransactProvider>().Select(p => p.Name)) + "\n");
             }
 
             private static void Stop()

@@ -34,9 +34,11 @@ namespace Transact.Tests
     public class ReceiptTests : IClassFixture<ReceiptTests.RunningService>
     {
         private static readonly DateTime Started = DateTime.UtcNow.AddMinutes(-1);
+        private static readonly string InstallFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
 
         private readonly DatabaseFixture _fixture;
         private readonly IInternalTransactServer _server;
+        private readonly RunningService _service;
         private readonly ITransactWebService _web;
         private readonly string _token;
 
@@ -44,6 +46,7 @@ namespace Transact.Tests
         {
             _fixture = fixture;
             _server = fixture.Server;
+            _service = service;
             _web = service.Web;
             // The product's token, as the admin client makes it.
             using (MD5 md5 = MD5.Create())
@@ -56,7 +59,7 @@ namespace Transact.Tests
         public void ClientTcpLinesAreStoredAsReceiptsByWildcardMasksAndReadBack()
         {
             TcpListener register = Register(out string port);
-            Guid id = AddSource("ClientTcp", "Register 1", "Wildcards", "RECEIPT #*", "*TOTAL*", "Host", "127.0.0.1", "PortNumber", port);
+            Guid id = AddServiceSource("ClientTcp", "Register 1", "Wildcards", "RECEIPT #*", "*TOTAL*", "Host", "127.0.0.1", "PortNumber", port);
 
             // A line cut between two reads; ESC @ becomes "#"; a line outside a receipt is left out.
             Send(register, "RECEIPT 1\r\nMILK\x1b@1.0", "0\r\nTOTAL 1.00\r\nnoise\r\nRECEIPT 2\r\nBREAD\r\n");
@@ -73,7 +76,7 @@ namespace Transact.Tests
         public void TroyBoxLinesAreStoredByRegularExpressionMasksAndReadBackAroundATimeAndALine()
         {
             TcpListener register = Register(out string port);
-            Guid id = AddSource("TroyBox", "Register 2", "RegularExpression", @"^RECEIPT \d+$", "^TOTAL", "Host", "127.0.0.1", "PortNumber", port);
+            Guid id = AddServiceSource("TroyBox", "Register 2", "RegularExpression", @"^RECEIPT \d+$", "^TOTAL", "Host", "127.0.0.1", "PortNumber", port);
 
             Send(register, "RECEIPT 7\r\nSOAP 3.10\r\nTOTAL 3.10\r\n");
 
@@ -88,7 +91,7 @@ namespace Transact.Tests
         public void TcpXmlDocumentsAreStoredOneLineEachAndOneFailingTheSchemaIsLeftOut()
         {
             TcpListener register = Register(out string port);
-            Guid id = AddSource("TcpXml", "Register 3", "", "", "", "Host", "127.0.0.1", "PortNumber", port);
+            Guid id = AddServiceSource("TcpXml", "Register 3", "", "", "", "Host", "127.0.0.1", "PortNumber", port);
             string first = "<Transaction><Timestamp>2024-05-01T10:00:00</Timestamp><Line>MILK</Line></Transaction>";
             string notADateTime = "<Transaction><Timestamp>2024-05-01 10:00:01</Timestamp></Transaction>";
             string second = "<Transaction><Timestamp>2024-05-01T10:00:02</Timestamp><Line>BREAD</Line></Transaction>";
@@ -111,9 +114,7 @@ namespace Transact.Tests
                     for (int tries = 0; tries < 50 && !File.Exists(port); tries++)
                         Thread.Sleep(100);
                     Environment.SetEnvironmentVariable("SERIALPORT_COM7", port);
-                    Guid start = _server.InsertEvent("Receipt starts", "RECEIPT", SearchTypes.Simple, "start", false);
-                    Guid stop = _server.InsertEvent("Receipt ends", "TOTAL", SearchTypes.Simple, "stop", false);
-                    Guid id = AddSource("SerialPort", "Register 4", "Events", start.ToString(), stop.ToString(), "SerialPort", "7", "Baudrate", "9600", "DataBits", "8");
+                    Guid id = AddServiceSource("SerialPort", "Register 4", "Events", "RECEIPT", "TOTAL", "SerialPort", "7", "Baudrate", "9600", "DataBits", "8");
                     // Bytes in the first 300 ms of an opened port are dropped.
                     Thread.Sleep(500);
 
@@ -138,10 +139,10 @@ namespace Transact.Tests
         public void ACaptureOfTheAdminWebServiceRecordsTheBytesSentWhileTheSourceIsSuspended()
         {
             TcpListener register = Register(out string port);
-            Guid id = AddSource("ClientTcp", "Register 5", "Wildcards", "", "", "Host", "127.0.0.1", "PortNumber", port);
-            Guid providerId = _server.Sources.GetById(id).Provider.Id;
+            Guid id = AddServiceSource("ClientTcp", "Register 5", "Wildcards", "", "", "Host", "127.0.0.1", "PortNumber", port);
             DataModel admin = new DataModel();
             Assert.True(admin.Connect());
+            Guid providerId = admin.GetProviderForSource(id).Id;
 
             Assert.True(admin.StartCapture(providerId, id));
             Assert.Equal(WSTransactSourceState.Suspended, _web.GetSourceState(_token, id));
@@ -168,8 +169,7 @@ namespace Transact.Tests
             }
 
             // The running server's timer (first due a minute after the start) is run out at once.
-            Timer cleanup = (Timer)typeof(TransactServer).GetField("_OldTransactionsTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_fixture.Server);
-            cleanup.Change(0, Timeout.Infinite);
+            _service.Call(nameof(RunOutCleanupTimer));
             for (int tries = 0; tries < 50 && Receipts(id).Length > 1; tries++)
                 Thread.Sleep(100);
 
@@ -198,16 +198,36 @@ namespace Transact.Tests
         }
 
         /// <summary>
-        /// A source of the plug-in with a configuration of its own (CR LF ends a line, ESC @ becomes "#"),
-        /// added to its plug-in and so started, as the server does after its source-count check.
+        /// A source of the plug-in with a configuration of its own (CR LF ends a line, ESC @ becomes "#"; in
+        /// events mode the masks are the search strings of new events), added to its plug-in in this domain's
+        /// server and so started, as the server does after its source-count check.
         /// </summary>
-        private Guid AddSource(string plugIn, string name, string searchMethod, string startMask, string stopMask, params string[] properties)
+        private static Guid AddSource(string plugIn, string name, string searchMethod, string startMask, string stopMask, params string[] properties)
         {
-            ITransactProvider provider = _fixture.Server.Providers.Cast<ITransactProvider>().Single(p => p.GetType().Name == plugIn + "Provider");
-            Guid configurationId = _server.InsertConfiguration(provider.Id, name + " receipts", Props(
+            TransactServer server = TransactServer.GetInstance();
+            ITransactProvider provider = server.Providers.Cast<ITransactProvider>().Single(p => p.GetType().Name == plugIn + "Provider");
+            if (searchMethod == "Events")
+            {
+                startMask = ((IInternalTransactServer)server).InsertEvent(startMask, startMask, SearchTypes.Simple, startMask, false).ToString();
+                stopMask = ((IInternalTransactServer)server).InsertEvent(stopMask, stopMask, SearchTypes.Simple, stopMask, false).ToString();
+            }
+            Guid configurationId = ((IInternalTransactServer)server).InsertConfiguration(provider.Id, name + " receipts", Props(
                 StreamInputConstants.ESCAPEFILTER_KEY, "0D,0A;;1!1B,40;23;0", StreamInputConstants.ENCODING_KEY, "20127",
                 StreamInputConstants.SEARCHMETHOD_KEY, searchMethod, StreamInputConstants.STARTMASK_KEY, startMask, StreamInputConstants.STOPMASK_KEY, stopMask));
-            return _server.InsertSource(provider.Id, name, configurationId, 30, new List<Guid>(), Props(properties));
+            return ((IInternalTransactServer)server).InsertSource(provider.Id, name, configurationId, 30, new List<Guid>(), Props(properties));
+        }
+
+        /// <summary>The same in the running service.</summary>
+        private Guid AddServiceSource(string plugIn, string name, string searchMethod, string startMask, string stopMask, params string[] properties)
+        {
+            return (Guid)_service.Call(nameof(AddSource), plugIn, name, searchMethod, startMask, stopMask, properties);
+        }
+
+        /// <summary>Runs out this domain's cleanup timer (first due a minute after the start) at once.</summary>
+        private static void RunOutCleanupTimer()
+        {
+            Timer cleanup = (Timer)typeof(TransactServer).GetField("_OldTransactionsTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TransactServer.GetInstance());
+            cleanup.Change(0, Timeout.Infinite);
         }
 
         private static IProperties Props(params string[] keysAndValues)
@@ -274,30 +294,28 @@ namespace Transact.Tests
         }
 
         /// <summary>
-        /// The service started behind its licence check as in ServiceTests, in the install folder (its working
-        /// folder, as SvcMain sets it), and stopped after the class. A server stopped before in this process
-        /// starts as in a process of its own: its database check re-armed, the Remoting channel of its last
-        /// start released.
+        /// The service started behind its licence check as ServiceTests starts it, in the install folder (its
+        /// working folder, as SvcMain sets it), in an application domain of its own with its Remoting on a free
+        /// port (a server started before in this process keeps its domain's Remoting); stopped after the class.
         /// </summary>
         public sealed class RunningService : IDisposable
         {
-            private static readonly string InstallFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
-            private readonly CalbeviaTransactService _service = new CalbeviaTransactService();
+            private readonly AppDomain _domain = AppDomain.CreateDomain("Receipt service", null, AppDomain.CurrentDomain.SetupInformation);
             private readonly string _folder = Environment.CurrentDirectory;
 
             public RunningService()
             {
-                Release();
-                Environment.CurrentDirectory = TransactGlobals.AdminPathFull = InstallFolder;
+                Environment.CurrentDirectory = InstallFolder;
+                TcpListener free = Register(out string port);
+                free.Stop();
+                TransactGlobals.TransactPort = port;
                 try
                 {
-                    Thread main = new Thread(_service.Start);
-                    main.Start();
-                    main.Join();
+                    Call(nameof(Start));
                 }
                 finally
                 {
-                    RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
+                    RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "Transact.Remoting.PortNumber");
                 }
                 Web = new ChannelFactory<ITransactWebService>(new BasicHttpBinding(), "http://" + TransactGlobals.TransactSOAPServiceHost + ":"
                     + TransactGlobals.TransactSOAPServicePort + "/" + TransactGlobals.TransactSOAPServiceName).CreateChannel();
@@ -305,21 +323,53 @@ namespace Transact.Tests
 
             public ITransactWebService Web { get; }
 
-            public void Dispose()
+            /// <summary>Calls a static method of ReceiptTests in the service's domain.</summary>
+            public object Call(string method, params object[] arguments)
             {
-                TransactServer server = TransactServer.GetInstance();
-                foreach (ITransactSource source in server.Sources.Cast<ITransactSource>().ToList())
-                    server.SuspendSource(source);
-                _service.Stop();
-                Environment.CurrentDirectory = _folder;
-                Release();
+                _domain.SetData("call", new object[] { method, arguments });
+                _domain.DoCallBack(CallHere);
+                return _domain.GetData("result");
             }
 
-            private static void Release()
+            public void Dispose()
             {
-                typeof(TransactServer).GetField("_stopDbCheck", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(TransactServer.GetInstance(), false);
+                Call(nameof(Stop));
+                AppDomain.Unload(_domain);
+                Environment.CurrentDirectory = _folder;
+            }
+
+            private static void CallHere()
+            {
+                object[] call = (object[])AppDomain.CurrentDomain.GetData("call");
+                MethodInfo method = typeof(ReceiptTests).GetMethod((string)call[0], BindingFlags.NonPublic | BindingFlags.Static) ?? typeof(RunningService).GetMethod((string)call[0], BindingFlags.NonPublic | BindingFlags.Static);
+                AppDomain.CurrentDomain.SetData("result", method.Invoke(null, (object[])call[1]));
+            }
+
+            private static void Start()
+            {
+                TransactGlobals.AdminPathFull = InstallFolder;
+                CalbeviaTransactService service = new CalbeviaTransactService();
+                try
+                {
+                    Thread main = new Thread(service.Start);
+                    main.Start();
+                    main.Join();
+                }
+                finally
+                {
+                    RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
+                }
+                AppDomain.CurrentDomain.SetData("service", service);
+            }
+
+            private static void Stop()
+            {
+                ((CalbeviaTransactService)AppDomain.CurrentDomain.GetData("service")).Stop();
                 foreach (IChannelReceiver channel in ChannelServices.RegisteredChannels.OfType<IChannelReceiver>())
+                {
+                    channel.StopListening(null);
                     ChannelServices.UnregisterChannel(channel);
+                }
             }
         }
     }

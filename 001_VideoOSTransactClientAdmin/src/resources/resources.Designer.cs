@@ -26,7 +26,7 @@ namespace VideoOs.Transact.ClientAdmin.resources {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VideoOs.Transact.ClientAdmin.resources.resources", typeof(resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VideoOS.Transact.ClientAdmin.resources.resources", typeof(resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -405,9 +405,9 @@ namespace VideoOs.Transact.ClientAdmin.resources {
         ///   Looks up a localized string similar to Failed to place AddIn in dialog due to exception:
         ///.
         /// </summary>
-        internal static string FormEditSource_FailedToPlacePropertyUI1 {
+        internal static string FormEditSource_FailedToPlacePropertyUI {
             get {
-                return ResourceManager.GetString("FormEditSource.FailedToPlacePropertyUI1", resourceCulture);
+                return ResourceManager.GetString("FormEditSource.FailedToPlacePropertyUI", resourceCulture);
             }
         }
         

@@ -202,7 +202,6 @@ namespace VideoOS.Transact.Providers.StreamInput
             // _okButton
             // 
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this._okButton_Click);
             // 
@@ -483,12 +482,9 @@ namespace VideoOS.Transact.Providers.StreamInput
         {
             bool result = ValidateData();
 
-            if (!result)
-            {
-                // Setting None cancels the OK DialogResult that the button would otherwise apply,
-                // so the form stays open for corrections.
-                DialogResult = System.Windows.Forms.DialogResult.None;
-            }
+            // None keeps the form open for corrections. The button carries no DialogResult,
+            // since Mono closes a modal form as soon as one is set.
+            DialogResult = result ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.None;
         }
 
         private void _isNewLineCheckBox_CheckedChanged(object sender, EventArgs e)

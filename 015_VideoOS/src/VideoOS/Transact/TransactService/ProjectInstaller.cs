@@ -102,6 +102,43 @@ namespace VideoOS.Transact.TransactService
 			this.BeforeUninstall += new System.Configuration.Install.InstallEventHandler(this.ProjectInstaller_BeforeUninstall);
 		}
 
+		/// <summary>
+		/// Installs the service before the after-install steps. Mono's Installer runs none of the
+		/// installers it holds and its installutil gives no context: the service installer is run
+		/// here, with the service executable and its folder (InstallPath) as the context.
+		/// </summary>
+		protected override void OnAfterInstall(System.Collections.IDictionary savedState)
+		{
+			string exe = GetType().Assembly.Location;
+			if (Context == null)
+			{
+				Context = new InstallContext();
+				Context.Parameters["assemblypath"] = exe;
+				Context.Parameters["InstallPath"] = Path.GetDirectoryName(exe) + Path.DirectorySeparatorChar;
+			}
+			serviceInstaller1.Context = Context;
+			serviceInstaller1.Install(savedState);
+			base.OnAfterInstall(savedState);
+		}
+
+		/// <summary>
+		/// Commits the service installer (Mono's Installer does not).
+		/// </summary>
+		public override void Commit(System.Collections.IDictionary savedState)
+		{
+			base.Commit(savedState);
+			serviceInstaller1.Commit(savedState);
+		}
+
+		/// <summary>
+		/// Removes the service after the before-uninstall steps (Mono's Installer does not).
+		/// </summary>
+		protected override void OnAfterUninstall(System.Collections.IDictionary savedState)
+		{
+			serviceInstaller1.Uninstall(savedState);
+			base.OnAfterUninstall(savedState);
+		}
+
 		private void ProjectInstaller_AfterInstall(object sender, System.Configuration.Install.InstallEventArgs e)
 		{
 			try
@@ -167,7 +204,7 @@ namespace VideoOS.Transact.TransactService
 				configurationDocument.Load(configFilePath);
 
 				// find connection node
-				xpath += "[@id=\"" + guid + "\"]";
+				xpath += "/connection[@id=\"" + guid + "\"]";
 				XmlElement connection = configurationDocument.SelectSingleNode(xpath) as XmlElement;
 
 				// if no connection, create one
@@ -274,7 +311,8 @@ namespace VideoOS.Transact.TransactService
 			try
 			{
 				// Stop tray application
-				Process[] trayList = Process.GetProcessesByName("VideoOS.Transact.Tray.Manager");
+				// Under Mono the tray runs in a process of the runtime (mono-sgen).
+				Process[] trayList = Array.FindAll(Process.GetProcessesByName("mono-sgen"), IsTrayApplication);
 				foreach (Process p in trayList)
 				{
 					p.Kill();	// Brutal, no mercy
@@ -282,6 +320,23 @@ namespace VideoOS.Transact.TransactService
 			}
 			catch  
 			{
+			}
+		}
+
+		/// <summary>
+		/// Whether a process of the runtime runs the tray application: the first program file in
+		/// its command line is the tray's.
+		/// </summary>
+		private static bool IsTrayApplication(Process process)
+		{
+			try
+			{
+				string program = Array.Find(File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0'), arg => arg.EndsWith(".exe"));
+				return program != null && Path.GetFileNameWithoutExtension(program) == VersionConstants.TrayAppName;
+			}
+			catch (IOException)
+			{
+				return false;	// the process has ended
 			}
 		}
 
