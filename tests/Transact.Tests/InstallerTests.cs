@@ -22,6 +22,8 @@ namespace Transact.Tests
             Field<TextBox>(control, "_newPassText").Text = DatabaseFixture.Password;
             string scripts = Path.Combine(Path.GetDirectoryName(typeof(DatabaseInstall).Assembly.Location), "DatabaseInstaller/SQL");
             DatabaseInstall.ExecuteSQLScriptFile(Path.Combine(scripts, "dropdb.sql"), DatabaseFixture.Instance, "master", DatabaseFixture.Login, DatabaseFixture.Password, false);
+            // A pooled connection would still open after the drop.
+            SqlConnection.ClearAllPools();
 
             Assert.Throws<SqlException>(() => DatabaseInstall.ExistDatabase(DatabaseFixture.Instance, TransactConstants.DbDataBaseName, control));
             Assert.True(DatabaseInstall.CreateTransactDB(DatabaseFixture.Instance, TransactConstants.DbDataBaseName, control));
