@@ -5,6 +5,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Channels;
 using System.Threading;
 using VideoOS.Transact;
 using VideoOS.Transact.AdminClientsUtil;
@@ -77,6 +78,12 @@ namespace Transact.Tests
             finally
             {
                 service.Stop();
+                // The Remoting channel would keep its port from the services that the other tests start.
+                foreach (IChannelReceiver channel in ChannelServices.RegisteredChannels.OfType<IChannelReceiver>())
+                {
+                    channel.StopListening(null);
+                    ChannelServices.UnregisterChannel(channel);
+                }
             }
             Assert.False(model.IsConnected(true));
             Assert.False(_fixture.Server.Running);
