@@ -95,12 +95,12 @@ namespace VideoOS.Transact.Providers.GenericXml
     #endregion
 
     /// <summary>
-    /// The source id is set after the properties: it is shown when the panel loads.
+    /// The source id is set after the panel loads, in the edit form's own Load: it is shown once that is done.
     /// </summary>
     protected override void OnLoad(EventArgs e)
     {
       base.OnLoad(e);
-      ShowProperties();
+      BeginInvoke(new MethodInvoker(ShowProperties));
     }
 
     /// <summary>
