@@ -80,6 +80,8 @@ namespace VideoOs
                             BackgroundImage = VideoOS.Transact.Version.VersionConstants.SplashImage;
                             break;
                     }
+                    // The window takes the image's size, so a font-scaled window does not tile it.
+                    ClientSize = BackgroundImage.Size;
                 }
 
 
