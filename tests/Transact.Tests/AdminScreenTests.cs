@@ -19,19 +19,17 @@ namespace Transact.Tests
     /// </summary>
     public class AdminScreenTests
     {
-        private static readonly string InstallFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
-
         private static readonly string[] PlugIns = { "ClientTcp", "SerialPort", "TcpXml", "TroyBox" };
 
         private static Assembly PlugIn(string name)
         {
-            return Assembly.LoadFrom(Path.Combine(InstallFolder, "Providers", "VideoOS.Transact.Providers." + name + ".dll"));
+            return Assembly.LoadFrom(Path.Combine(TestService.InstallFolder, "Providers", "VideoOS.Transact.Providers." + name + ".dll"));
         }
 
         [Fact]
         public void FactoryFinderFindsEachPlugInsEditorsInTheProvidersFolder()
         {
-            TransactGlobals.AdminPathFull = InstallFolder;
+            TransactGlobals.AdminPathFull = TestService.InstallFolder;
             try
             {
                 foreach (string name in PlugIns)

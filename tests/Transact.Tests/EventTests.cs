@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.Remoting.Channels;
 using System.Text;
 using System.Threading;
 using VideoOS.Transact;
@@ -180,7 +179,7 @@ namespace Transact.Tests
             public RunningService()
             {
                 _service = (ServiceInDomain)_domain.CreateInstanceAndUnwrap(typeof(ServiceInDomain).Assembly.FullName, typeof(ServiceInDomain).FullName);
-                _service.Start(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out")));
+                _service.Start();
                 Model = new DataModel();
                 Assert.True(Model.Connect());
             }
@@ -202,22 +201,11 @@ namespace Transact.Tests
 
         public sealed class ServiceInDomain : MarshalByRefObject
         {
-            private readonly CalbeviaTransactService _service = new CalbeviaTransactService();
+            private CalbeviaTransactService _service;
 
-            public void Start(string installFolder)
+            public void Start()
             {
-                TransactGlobals.AdminPathFull = installFolder;
-                try
-                {
-                    // On a thread of its own: Mono's ServiceHost.Open leaves a transaction scope on the opening thread.
-                    Thread main = new Thread(_service.Start);
-                    main.Start();
-                    main.Join();
-                }
-                finally
-                {
-                    RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
-                }
+                _service = TestService.Start();
             }
 
             public bool Line(Guid sourceId, string text)
@@ -226,15 +214,9 @@ namespace Transact.Tests
                 return server.InsertTransactionLine(sourceId, server.InsertTransaction(sourceId), 1, DateTime.Now, TransactReaderLineType.Sale, text) > 0;
             }
 
-            /// <summary>Stops the service and gives up its Remoting channel, which would otherwise keep its port.</summary>
             public void Stop()
             {
-                _service.Stop();
-                foreach (IChannel channel in ChannelServices.RegisteredChannels)
-                {
-                    (channel as IChannelReceiver)?.StopListening(null);
-                    ChannelServices.UnregisterChannel(channel);
-                }
+                TestService.Stop(_service);
             }
         }
     }

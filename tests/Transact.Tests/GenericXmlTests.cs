@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Channels;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Text;
@@ -143,14 +142,11 @@ namespace Transact.Tests
         /// </summary>
         public sealed class RunningService : IDisposable
         {
-            private static readonly string InstallFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
-
             private readonly AppDomain _domain;
 
             public RunningService()
             {
                 _domain = AppDomain.CreateDomain("Transact service", null, AppDomain.CurrentDomain.SetupInformation);
-                _domain.SetData("installFolder", InstallFolder);
                 _domain.DoCallBack(Start);
                 SourceId = CreateSource("Alarm panel", null);
             }
@@ -195,30 +191,12 @@ namespace Transact.Tests
 
             private static void Start()
             {
-                TransactGlobals.AdminPathFull = (string)AppDomain.CurrentDomain.GetData("installFolder");
-                CalbeviaTransactService service = new CalbeviaTransactService();
-                try
-                {
-                    // On a thread of its own, as ServiceTests explains.
-                    Thread main = new Thread(service.Start);
-                    main.Start();
-                    main.Join();
-                }
-                finally
-                {
-                    RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
-                }
-                AppDomain.CurrentDomain.SetData("service", service);
+                AppDomain.CurrentDomain.SetData("service", TestService.Start());
             }
 
             private static void Stop()
             {
-                ((CalbeviaTransactService)AppDomain.CurrentDomain.GetData("service")).Stop();
-                foreach (IChannel channel in ChannelServices.RegisteredChannels)
-                {
-                    (channel as IChannelReceiver)?.StopListening(null);
-                    ChannelServices.UnregisterChannel(channel);
-                }
+                TestService.Stop((CalbeviaTransactService)AppDomain.CurrentDomain.GetData("service"));
             }
 
             public void Dispose()

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.Remoting.Channels;
 using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Text;
@@ -34,7 +33,6 @@ namespace Transact.Tests
     public class ReceiptTests : IClassFixture<ReceiptTests.RunningService>
     {
         private static readonly DateTime Started = DateTime.UtcNow.AddMinutes(-1);
-        private static readonly string InstallFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
 
         private readonly DatabaseFixture _fixture;
         private readonly IInternalTransactServer _server;
@@ -305,7 +303,7 @@ namespace Transact.Tests
 
             public RunningService()
             {
-                Environment.CurrentDirectory = InstallFolder;
+                Environment.CurrentDirectory = TestService.InstallFolder;
                 TcpListener free = Register(out string port);
                 free.Stop();
                 TransactGlobals.TransactPort = port;
@@ -347,29 +345,12 @@ namespace Transact.Tests
 
             private static void Start()
             {
-                TransactGlobals.AdminPathFull = InstallFolder;
-                CalbeviaTransactService service = new CalbeviaTransactService();
-                try
-                {
-                    Thread main = new Thread(service.Start);
-                    main.Start();
-                    main.Join();
-                }
-                finally
-                {
-                    RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
-                }
-                AppDomain.CurrentDomain.SetData("service", service);
+                AppDomain.CurrentDomain.SetData("service", TestService.Start());
             }
 
             private static void Stop()
             {
-                ((CalbeviaTransactService)AppDomain.CurrentDomain.GetData("service")).Stop();
-                foreach (IChannelReceiver channel in ChannelServices.RegisteredChannels.OfType<IChannelReceiver>())
-                {
-                    channel.StopListening(null);
-                    ChannelServices.UnregisterChannel(channel);
-                }
+                TestService.Stop((CalbeviaTransactService)AppDomain.CurrentDomain.GetData("service"));
             }
         }
     }

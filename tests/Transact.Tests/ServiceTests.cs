@@ -5,8 +5,6 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Channels;
-using System.Threading;
 using VideoOS.Transact;
 using VideoOS.Transact.AdminClientsUtil;
 using VideoOS.Transact.TransactService;
@@ -21,9 +19,6 @@ namespace Transact.Tests
     [Collection("Database")]
     public class ServiceTests
     {
-        /// <summary>The install folder out/, which the tests (in tests/Transact.Tests/bin) point the server at.</summary>
-        private static readonly string InstallFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
-
         private static readonly string[] PlugIns = { "ClientTcp", "SerialPort", "TcpXml", "TroyBox" };
 
         private readonly DatabaseFixture _fixture;
@@ -36,20 +31,7 @@ namespace Transact.Tests
         [Fact]
         public void ServiceRegistersThePlugInsAndServesTheAdminClientUntilStopped()
         {
-            CalbeviaTransactService service = new CalbeviaTransactService();
-            TransactGlobals.AdminPathFull = InstallFolder;
-            try
-            {
-                // On a thread of its own, as the service's main thread: Mono's ServiceHost.Open leaves a
-                // transaction scope on the thread that opens it, which SqlClient would then try to enlist in.
-                Thread main = new Thread(service.Start);
-                main.Start();
-                main.Join();
-            }
-            finally
-            {
-                RegistryTools.RemoveRegistryValue(TransactGlobals._RegistryKey, "AdminPath");
-            }
+            CalbeviaTransactService service = TestService.Start();
             DataModel model = new DataModel();
             try
             {
@@ -77,13 +59,7 @@ namespace Transact.Tests
             }
             finally
             {
-                service.Stop();
-                // The Remoting channel would keep its port from the services that the other tests start.
-                foreach (IChannelReceiver channel in ChannelServices.RegisteredChannels.OfType<IChannelReceiver>())
-                {
-                    channel.StopListening(null);
-                    ChannelServices.UnregisterChannel(channel);
-                }
+                TestService.Stop(service);
             }
             Assert.False(model.IsConnected(true));
             Assert.False(_fixture.Server.Running);
@@ -93,7 +69,7 @@ namespace Transact.Tests
         public void MainRefusesToStartWithoutALicence()
         {
             DateTime started = DateTime.Now.AddSeconds(-1);
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(InstallFolder, "VideoOS.Transact.TransactService.exe") + "\" /debug") { UseShellExecute = false };
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(TestService.InstallFolder, "VideoOS.Transact.TransactService.exe") + "\" /debug") { UseShellExecute = false };
             using (Process process = Process.Start(start))
             {
                 Assert.True(process.WaitForExit(60000));
