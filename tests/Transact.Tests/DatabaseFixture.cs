@@ -1,9 +1,9 @@
 using System;
-using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
 using VideoOS.Transact;
 using VideoOS.Transact.Data;
+using VideoOs.Transact.Installer;
 using Xunit;
 
 // The tests share the process-wide settings (the registry that holds the connection string) and the server singleton.
@@ -50,51 +50,10 @@ namespace Transact.Tests
 
         public TestProvider Provider { get; }
 
-        /// <summary>Splits a script into batches on GO lines as the installer's ExecuteSQLScript does.</summary>
+        /// <summary>Runs a script of the installer as the installer does, batch by batch.</summary>
         private static void RunScriptFile(string fileName, string database)
         {
-            string remainingSQL;
-            using (StreamReader reader = new StreamReader(fileName, true))
-            {
-                remainingSQL = reader.ReadToEnd();
-            }
-            while (remainingSQL != "")
-            {
-                string statement;
-                string upper = remainingSQL.ToUpper();
-                int posGo = upper.IndexOf("GO\r");
-                if (upper.IndexOf("\nGO") < posGo && upper.IndexOf("\nGO") != -1 || posGo == -1)
-                    posGo = upper.IndexOf("\nGO");
-                if (upper.IndexOf("\rGO") < posGo && upper.IndexOf("\rGO") != -1 || posGo == -1)
-                    posGo = upper.IndexOf("\rGO");
-                if (posGo != -1)
-                {
-                    statement = remainingSQL.Substring(0, posGo - 1);
-                    if (statement.Substring(0, 2) == "\r\n")
-                        statement = statement.Substring(2);
-                    remainingSQL = remainingSQL.Substring(posGo + 3);
-                    if (remainingSQL.Length > 2 && remainingSQL.Substring(0, 2) == "\r\n")
-                        remainingSQL = remainingSQL.Substring(2);
-                }
-                else
-                {
-                    statement = remainingSQL;
-                    remainingSQL = "";
-                }
-                posGo = statement.IndexOf("/*");
-                if (posGo != -1)
-                {
-                    statement = statement.Substring(0, posGo) + statement.Substring(statement.IndexOf("*/") + 2);
-                    if (statement.Substring(0, 2) == "\r\n")
-                        statement = statement.Substring(2);
-                }
-                using (SqlConnection connection = new SqlConnection(string.Format(TransactDbConnectionManager.FormatConnectionString, Instance, database, Login, Password)))
-                {
-                    connection.Open();
-                    connection.ChangeDatabase(connection.Database);
-                    new SqlCommand(statement, connection).ExecuteNonQuery();
-                }
-            }
+            DatabaseInstall.ExecuteSQLScriptFile(fileName, Instance, database, Login, Password, false);
         }
     }
 

@@ -9,105 +9,8 @@ namespace VideoOS.Transact.Reader
     ///     Represents a collection of ITransactReaderTransaction
     /// </summary>
     [Serializable()]
-    public class TransactReaderTransactions : ITransactReaderTransactions, IList, ICollection, IEnumerable
+    public class TransactReaderTransactions : ArrayList, ITransactReaderTransactions
     {
-        private ArrayList _list = new ArrayList();
-
-        /// <summary>
-        ///     Creates a new collection of ITransactReaderTransactions
-        /// </summary>
-        public TransactReaderTransactions()
-        {
-        }
-
-        /// <summary>
-        ///     Gets a flag indicating, whether the collection is readonly
-        /// </summary>
-        public bool IsReadOnly
-        {
-            get { return _list.IsReadOnly; }
-        }
-
-        object IList.this[int index]
-        {
-            get { return _list[index]; }
-            set { _list[index] = value; }
-        }
-
-        void IList.RemoveAt(int index)
-        {
-            _list.RemoveAt(index);
-        }
-
-        void IList.Insert(int index, object value)
-        {
-            _list.Insert(index, value);
-        }
-
-        void IList.Remove(object value)
-        {
-            _list.Remove(value);
-        }
-
-        bool IList.Contains(object value)
-        {
-            return _list.Contains(value);
-        }
-
-        void IList.Clear()
-        {
-            _list.Clear();
-        }
-
-        int IList.IndexOf(object value)
-        {
-            return _list.IndexOf(value);
-        }
-
-        int IList.Add(object value)
-        {
-            return _list.Add(value);
-        }
-
-        /// <summary>
-        ///     Gets a flag indicating, whether the collection is of fixed size
-        /// </summary>
-        bool IList.IsFixedSize
-        {
-            get { return false; }
-        }
-
-        /// <summary>
-        ///     Gets a flag indicating, whether the collection is synchronized
-        /// </summary>
-        bool ICollection.IsSynchronized
-        {
-            get { return _list.IsSynchronized; }
-        }
-
-        /// <summary>
-        ///     Gets the number of transactions in the collection
-        /// </summary>
-        public int Count
-        {
-            get { return _list.Count; }
-        }
-
-        void ICollection.CopyTo(Array array, int index)
-        {
-            _list.CopyTo(array, index);
-        }
-
-        object ICollection.SyncRoot
-        {
-            get { return _list.SyncRoot; }
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return _list.GetEnumerator();
-        }
-
         #region ITransactReaderTransactions Members
 
         /// <summary>
@@ -117,10 +20,10 @@ namespace VideoOS.Transact.Reader
         /// <value>
         ///     An object of type ITransactReaderTransaction
         /// </value>
-        public ITransactReaderTransaction this[int index]
+        public new ITransactReaderTransaction this[int index]
         {
-            get { return _list[index] as ITransactReaderTransaction; }
-            set { _list[index] = value; }
+            get { return base[index] as ITransactReaderTransaction; }
+            set { base[index] = value; }
         }
 
         /// <summary>
@@ -128,7 +31,7 @@ namespace VideoOS.Transact.Reader
         /// </summary>
         public ITransactReaderTransaction[] TransactionsArray
         {
-            get { return _list.ToArray(typeof(ITransactReaderTransaction)) as ITransactReaderTransaction[]; }
+            get { return ToArray(typeof(ITransactReaderTransaction)) as ITransactReaderTransaction[]; }
         }
 
         /// <summary>
