@@ -185,17 +185,6 @@ namespace VideoOS.Transact.ClientAdmin
         /// True when a listed master already has this host and port (the host ignoring case), the
         /// pair by which the server knows a master.
         /// </summary>
-        private bool MasterExists(string host, string port)
-        {
-            foreach (ListViewItem item in _mastersListView.Items)
-            {
-                WSTransactConnectionData master = (WSTransactConnectionData)item.Tag;
-                if (string.Compare(master.Host, host, true) == 0 && master.Port == port)
-                    return true;
-            }
-            return false;
-        }
-
         private void _mastersListView_SelectedIndexChanged(object sender, EventArgs e)
         {
             _deleteButton.Enabled = SelectedMaster != null;
@@ -215,26 +204,10 @@ namespace VideoOS.Transact.ClientAdmin
 
         private void _addButton_Click(object sender, EventArgs e)
         {
-            string host = _hostTextBox.Text.Trim();
-            string port = _portTextBox.Text.Trim();
-            int portNumber;
-            if (!int.TryParse(port, out portNumber) || portNumber < 1 || portNumber > 65535)
-            {
-                MessageBox.Show(this, "The port must be a number from 1 to 65535.", _resourceManager.GetString("ErrorCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                _portTextBox.Focus();
-                return;
-            }
-            if (MasterExists(host, port))
-            {
-                MessageBox.Show(this, "A master with this host and port already exists.", _resourceManager.GetString("ErrorCaption"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                _hostTextBox.Focus();
-                return;
-            }
-
             WSTransactConnectionData master = new WSTransactConnectionData();
             master.ServiceName = _serviceNameTextBox.Text.Trim();
-            master.Host = host;
-            master.Port = port;
+            master.Host = _hostTextBox.Text.Trim();
+            master.Port = _portTextBox.Text.Trim();
             master.Protocol = (string)_protocolComboBox.SelectedItem;
 
             bool created;

@@ -81,8 +81,8 @@ namespace VideoOS.Transact.StreamInput
         {
             get
             {
-                // The mask is used as a regular expression as given; in regular expression mode it
-                // was already converted from wildcards by the listener.
+                // The mask is used as a regular expression as given; in wildcard mode the listener
+                // has already converted it to one.
                 if (_regExsStart == null && _startMask != String.Empty && _searchMethod != MaskPatternMethod.Events)
                 {
                     _regExsStart = new Regex[1];

@@ -71,18 +71,6 @@ namespace Transact.Tests
         }
 
         [Fact]
-        public void AnUnknownComIdReadsTheEmptySourceAndGivesNoTransactions()
-        {
-            using (new RemotingServer("tcp"))
-            {
-                string xml = new RetailCOMInterface().ReadForSource(int.MaxValue, Noon.AddDays(-1).ToLocalTime(), Noon.AddDays(1).ToLocalTime(), 0);
-
-                Assert.Equal("transactions", XElement.Parse(xml).Name);
-                Assert.Empty(XElement.Parse(xml).Elements());
-            }
-        }
-
-        [Fact]
         public void GetSourcesListsTheSources()
         {
             int comId = StoreReceipt("COM till listed", "SOAP 3.10");

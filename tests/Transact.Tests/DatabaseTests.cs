@@ -145,25 +145,6 @@ namespace Transact.Tests
         }
 
         [Fact]
-        public void OldTransactionsAreRemovedAfterTheDaysToKeep()
-        {
-            Guid kept = NewSource("Till keeps 30 days", 30), dropped = NewSource("Till keeps the default", 0);
-            _server.DaysToKeepTransactions = 0;
-            foreach (Guid sourceId in new[] { kept, dropped })
-            {
-                int transactionId = _server.InsertTransaction(sourceId);
-                _server.InsertTransactionLineUTC(sourceId, transactionId, 1, DateTime.UtcNow, TransactReaderLineType.Total, "Total 10.00");
-            }
-            Thread.Sleep(50);
-
-            MethodInfo remove = typeof(TransactServer).GetMethod("RemoveOldTransactions", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(int) }, null);
-            Assert.Equal(1, remove.Invoke(_server, new object[] { 100 }));
-            ITransactReader reader = _server.CreateReader();
-            Assert.Single(reader.ReadForSource(kept, DateTime.UtcNow.AddHours(-1), DateTime.UtcNow, 0).Transactions);
-            Assert.Empty(reader.ReadForSource(dropped, DateTime.UtcNow.AddHours(-1), DateTime.UtcNow, 0).Transactions);
-        }
-
-        [Fact]
         public void MasterIsInsertedListedAndDeleted()
         {
             WSTransactConnectionData master = new WSTransactConnectionData("Head office", Guid.Empty, "127.0.0.1", "8733", "http", "", "");

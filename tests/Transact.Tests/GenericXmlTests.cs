@@ -9,28 +9,13 @@ using System.Text;
 using System.Threading;
 using VideoOS.Transact;
 using VideoOS.Transact.Data;
+using VideoOS.Transact.Providers.GenericXml;
 using VideoOS.Transact.TransactService;
 using VideoOS.Transact.Util;
 using Xunit;
 
 namespace Transact.Tests
 {
-    /// <summary>A caller's copy of the alert web service's contract (same name and namespace).</summary>
-    [ServiceContract]
-    public interface IGenericXmlAlertWebService
-    {
-        [OperationContract]
-        string InsertXml(string token, Guid sourceId, DateTime timestamp, string transactionXml, byte[] binary, string transactionName, string transId);
-    }
-
-    /// <summary>A caller's copy of the data web service's contract.</summary>
-    [ServiceContract]
-    public interface IGenericXmlDataWebService
-    {
-        [OperationContract]
-        byte[] GetAlertImage(string id);
-    }
-
     /// <summary>
     /// The GenericXml plug-in (007, issue 12) in the running service: a client posts XML and data to its
     /// web service and reads the data back.

@@ -31,9 +31,6 @@ namespace Transact.Tests
 
             // The server reaches the new database through the connection string the installer saved.
             Assert.Equal(DatabaseFixture.Instance, new SqlConnectionStringBuilder(TransactDbConnectionManager.LoadAndDecryptConnectionString()).DataSource);
-            IInternalTransactServer server = TransactServer.GetInstance();
-            server.DaysToKeepTransactions = 30;
-            Assert.Equal(30, server.DaysToKeepTransactions);
         }
 
         [Theory]

@@ -55,6 +55,10 @@ namespace Transact.Tests
                 Assert.Equal("Till 7", source.Name);
                 Assert.Equal(30, source.DaysToKeepTransactions);
                 Assert.Equal("4100", model.GetPropertiesForSource(sourceId)["PortNumber"]);
+                // Without a licence no source runs, also after an update.
+                Assert.Equal(WSTransactSourceState.Suspended, model.GetSourceState(sourceId));
+                Assert.True(model.UpdateSource(sourceId, "Till 7", configurationId, 30, new List<Guid>(), properties));
+                Assert.Equal(WSTransactSourceState.Suspended, model.GetSourceState(sourceId));
                 model.DeleteSource(sourceId);
             }
             finally

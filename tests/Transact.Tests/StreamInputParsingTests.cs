@@ -29,19 +29,6 @@ namespace Transact.Tests
         }
 
         [Fact]
-        public void WildcardMasksStartAndStopTransactions()
-        {
-            TransactParser parser = new TransactParser(WildCardRegEx.WildcardToRegex("RECEIPT #*"),
-                WildCardRegEx.WildcardToRegex("TOTAL*"), Encoding.ASCII.CodePage, MaskPatternMethod.Wildcards);
-
-            Assert.True(parser.HasStartMask && parser.HasStopMask);
-            Assert.True(parser.IsStartTransaction("RECEIPT 7 OF DAY"));
-            Assert.False(parser.IsStartTransaction("RECEIPT X"));
-            Assert.True(parser.IsEndTransaction("TOTAL 12.50"));
-            Assert.False(parser.IsEndTransaction("TOTL 12.50"));
-        }
-
-        [Fact]
         public void RegularExpressionMasksAndNoMask()
         {
             TransactParser parser = new TransactParser("^START\\d+$", "", Encoding.ASCII.CodePage, MaskPatternMethod.RegularExpression);

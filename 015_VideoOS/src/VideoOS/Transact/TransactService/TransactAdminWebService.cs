@@ -523,7 +523,7 @@ namespace VideoOS.Transact.TransactService
             bool res = ((IInternalTransactServer) server).UpdateSource(sourceId, name, configurationId, daysToKeepTransactions, eventconfigurations, props);
             if (!ValidateCLC() && state == SourceState.Suspended)
             {
-                server.SuspendSource(source);
+                server.SuspendSource(server.Sources.GetById(sourceId));
             }
             return res;
         }
@@ -552,7 +552,7 @@ namespace VideoOS.Transact.TransactService
             bool res = ((IInternalTransactServer)server).UpdateSource(sourceId, name, configurationId, daysToKeepTransactions, eventGroupIds, props);
             if (!ValidateCLC() && state == SourceState.Suspended)
             {
-                server.SuspendSource(source);
+                server.SuspendSource(server.Sources.GetById(sourceId));
             }
             return res;
         }
