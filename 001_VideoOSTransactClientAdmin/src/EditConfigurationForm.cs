@@ -220,7 +220,6 @@ namespace VideoOS.Transact.ClientAdmin
             // _okButton
             //
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this.btnOk_Click);//
             // btnCancel
@@ -700,8 +699,8 @@ namespace VideoOS.Transact.ClientAdmin
 
         private void btnOk_Click(object sender, EventArgs e)
         {
-            // The OK button's DialogResult would close the form, so this is reset to None to keep
-            // the dialog open after a validation failure.
+            // The dialog stays open after a validation failure. The button carries no DialogResult,
+            // since Mono closes a modal form as soon as one is set.
             if (!ValidateData())
             {
                 // Ok cancels if data is invalid
@@ -739,7 +738,8 @@ namespace VideoOS.Transact.ClientAdmin
                     // Abort closes the dialog, and HandleConfig maps it to ConfigResult.Error.
                     DialogResult = DialogResult.Abort;
                 }
-
+                else
+                    DialogResult = DialogResult.OK;
 
             }
             catch (Exception ex)

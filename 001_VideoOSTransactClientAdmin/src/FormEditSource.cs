@@ -519,14 +519,15 @@ namespace VideoOS.Transact.ClientAdmin
 		{
 			try
 			{
-				// Set before saving so a successful save closes the dialog; reset to None on
-				// failure to keep it open.
-				DialogResult = DialogResult.OK;
+				// A successful save closes the dialog; on failure it stays open (set only after the
+				// save, since Mono closes a modal form as soon as a DialogResult is set).
 				bool isValid = ValidateAndSave();
 				if (!isValid)
 				{
 					DialogResult = DialogResult.None;
 				}
+				else
+					DialogResult = DialogResult.OK;
 			}
 			catch (Exception ee)
 			{

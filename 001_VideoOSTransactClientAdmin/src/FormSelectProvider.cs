@@ -87,7 +87,6 @@ namespace VideoOS.Transact.ClientAdmin
             // 
             // _okButton
             // 
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this._okButton, "_okButton");
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this._okButton_Click);
@@ -216,8 +215,9 @@ namespace VideoOS.Transact.ClientAdmin
         }
 
         /// <summary>
-        /// The OK button's DialogResult closes the form after this handler; setting DialogResult to
-        /// None keeps it open. The name comparison is exact and case-sensitive, so differing case
+        /// The dialog closes with OK once the name is checked; after a message it stays open (the
+        /// button carries no DialogResult, since Mono closes a modal form as soon as one is set).
+        /// The name comparison is exact and case-sensitive, so differing case
         /// is not a duplicate.
         /// </summary>
         private void _okButton_Click(object sender, EventArgs e)
@@ -244,6 +244,8 @@ namespace VideoOS.Transact.ClientAdmin
                         this.DialogResult = DialogResult.None;
                     }
                 }
+                if (!duplicateName)
+                    this.DialogResult = DialogResult.OK;
             }
             catch(Exception ex)
             {

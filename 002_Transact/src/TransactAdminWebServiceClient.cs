@@ -7,7 +7,20 @@
 public partial class TransactAdminWebServiceClient : System.ServiceModel.ClientBase<ITransactAdminWebService>, ITransactAdminWebService {
 
     public TransactAdminWebServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
-            base(binding, remoteAddress) {
+            base(WithoutKeepAlive(binding), remoteAddress) {
+    }
+
+    /// <summary>
+    /// Over HTTP each call takes a connection of its own: under Mono a kept-alive connection that the
+    /// service closed while the client was idle fails the next call with a WebException.
+    /// </summary>
+    private static System.ServiceModel.Channels.Binding WithoutKeepAlive(System.ServiceModel.Channels.Binding binding) {
+        System.ServiceModel.Channels.CustomBinding custom = new System.ServiceModel.Channels.CustomBinding(binding);
+        System.ServiceModel.Channels.HttpTransportBindingElement http = custom.Elements.Find<System.ServiceModel.Channels.HttpTransportBindingElement>();
+        if (http == null)
+            return binding;
+        http.KeepAliveEnabled = false;
+        return custom;
     }
 
     public System.Guid[] GetEventGroupIdsForSource(string token, System.Guid sourceId) {

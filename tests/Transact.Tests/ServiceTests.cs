@@ -5,6 +5,11 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using VideoOS.Transact;
 using VideoOS.Transact.AdminClientsUtil;
 using VideoOS.Transact.TransactService;
@@ -60,6 +65,14 @@ namespace Transact.Tests
                 Assert.True(model.UpdateSource(sourceId, "Till 7", configurationId, 30, new List<Guid>(), properties));
                 Assert.Equal(WSTransactSourceState.Suspended, model.GetSourceState(sourceId));
                 model.DeleteSource(sourceId);
+
+                // A call after the service dropped an idle connection still answers.
+                using (DroppingWay way = new DroppingWay(int.Parse(TransactGlobals.TransactSOAPServicePort)))
+                {
+                    DataModel proxied = new DataModel();
+                    Assert.True(proxied.Connect("127.0.0.1", way.Port, "http", TransactGlobals.TransactSOAPAdminServiceName));
+                    Assert.Equal(model.GetDaysToKeepTransactions(), proxied.GetDaysToKeepTransactions());
+                }
             }
             finally
             {
@@ -81,6 +94,72 @@ namespace Transact.Tests
             using (EventLog log = new EventLog(VersionConstants.EventLogName))
             {
                 Assert.Contains(log.Entries.Cast<EventLogEntry>(), entry => entry.TimeGenerated >= started && entry.Message.Trim() == "Failed to validate license!");
+            }
+        }
+
+        /// <summary>
+        /// A way to the service that hands on the first request of each connection and drops a connection
+        /// on which a second request comes, as the service does with one that it closed while it was idle.
+        /// </summary>
+        private sealed class DroppingWay : IDisposable
+        {
+            private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly int _servicePort;
+
+            public DroppingWay(int servicePort)
+            {
+                _servicePort = servicePort;
+                _listener.Start();
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        TcpClient client = await _listener.AcceptTcpClientAsync();
+                        _ = Task.Run(() => Serve(client));
+                    }
+                });
+            }
+
+            public string Port => ((IPEndPoint)_listener.LocalEndpoint).Port.ToString();
+
+            private void Serve(TcpClient client)
+            {
+                using (client)
+                using (TcpClient service = new TcpClient("127.0.0.1", _servicePort))
+                {
+                    // The request without "Expect: 100-continue", so the service answers at once.
+                    byte[] request = Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(Read(client.GetStream())).Replace("Expect: 100-continue\r\n", ""));
+                    service.GetStream().Write(request, 0, request.Length);
+                    byte[] response = Read(service.GetStream());
+                    client.GetStream().Write(response, 0, response.Length);
+                    Read(client.GetStream());
+                }
+            }
+
+            /// <summary>One HTTP message: its head and the body that its Content-Length gives.</summary>
+            private static byte[] Read(NetworkStream stream)
+            {
+                List<byte> message = new List<byte>();
+                int length = -1;
+                while (length < 0 || message.Count < length)
+                {
+                    int b = stream.ReadByte();
+                    if (b < 0)
+                        break;
+                    message.Add((byte)b);
+                    string head = Encoding.ASCII.GetString(message.ToArray());
+                    if (length < 0 && head.EndsWith("\r\n\r\n"))
+                    {
+                        Match contentLength = Regex.Match(head, @"Content-Length: (\d+)", RegexOptions.IgnoreCase);
+                        length = message.Count + (contentLength.Success ? int.Parse(contentLength.Groups[1].Value) : 0);
+                    }
+                }
+                return message.ToArray();
+            }
+
+            public void Dispose()
+            {
+                _listener.Stop();
             }
         }
     }
