@@ -181,10 +181,6 @@ namespace VideoOS.Transact.ClientAdmin
             }
         }
 
-        /// <summary>
-        /// True when a listed master already has this host and port (the host ignoring case), the
-        /// pair by which the server knows a master.
-        /// </summary>
         private void _mastersListView_SelectedIndexChanged(object sender, EventArgs e)
         {
             _deleteButton.Enabled = SelectedMaster != null;
