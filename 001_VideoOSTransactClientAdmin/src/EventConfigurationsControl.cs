@@ -276,45 +276,47 @@ namespace VideoOS.Transact.ClientAdmin
                     return;
 
 
-                VideoOs.Transact.ClientAdmin.EventGroupForm dialog = new VideoOs.Transact.ClientAdmin.EventGroupForm(_existingNames, allEvents);
-                dialog.DataModel = _dataModel;
-                System.Windows.Forms.DialogResult dlgResult = dialog.ShowDialog(this);
-                if (dlgResult == System.Windows.Forms.DialogResult.OK)
+                using (VideoOs.Transact.ClientAdmin.EventGroupForm dialog = new VideoOs.Transact.ClientAdmin.EventGroupForm(_existingNames, allEvents))
                 {
-                    Guid newId = DataModel.CreateEventGroup(dialog.TransactEventGroup, dialog.TransactEvents.ToArray());
-                    if (newId != Guid.Empty)
+                    dialog.DataModel = _dataModel;
+                    System.Windows.Forms.DialogResult dlgResult = dialog.ShowDialog(this);
+                    if (dlgResult == System.Windows.Forms.DialogResult.OK)
                     {
-                        Webservice.WSTransactEventGroup group = dialog.TransactEventGroup;
-                        // Storing the new Id on the group lets a later edit or delete of this row
-                        // address the stored record.
-                        group.Id = newId;
-
-                        string eventList = "";
-                        if (dialog.TransactEventGroup.EventGroupCombinationMatchDefinition != "")
+                        Guid newId = DataModel.CreateEventGroup(dialog.TransactEventGroup, dialog.TransactEvents.ToArray());
+                        if (newId != Guid.Empty)
                         {
-                            eventList = dialog.TransactEventGroup.EventGroupCombinationMatchDefinition;
+                            Webservice.WSTransactEventGroup group = dialog.TransactEventGroup;
+                            // Storing the new Id on the group lets a later edit or delete of this row
+                            // address the stored record.
+                            group.Id = newId;
+
+                            string eventList = "";
+                            if (dialog.TransactEventGroup.EventGroupCombinationMatchDefinition != "")
+                            {
+                                eventList = dialog.TransactEventGroup.EventGroupCombinationMatchDefinition;
+                            }
+                            else
+                            {
+                                foreach (Webservice.WSTransactEvent evt in dialog.TransactEvents)
+                                {
+                                    eventList = eventList + evt.Name + ", ";
+                                }
+                                if (eventList.Length > 0)
+                                    eventList = eventList.Substring(0, eventList.Length - 2);
+                            }
+                            System.Windows.Forms.ListViewItem listViewItem =
+                                new System.Windows.Forms.ListViewItem(new string[] { group.Name, group.Host, Convert.ToString(group.Port), eventList });
+                            listViewItem.Tag = group;
+                            _listView.Items.Add(listViewItem);
+                            _existingNames.Add(group.Name);
                         }
                         else
                         {
-                            foreach (Webservice.WSTransactEvent evt in dialog.TransactEvents)
-                            {
-                                eventList = eventList + evt.Name + ", ";
-                            }
-                            if (eventList.Length > 0)
-                                eventList = eventList.Substring(0, eventList.Length - 2);
-                        }
-                        System.Windows.Forms.ListViewItem listViewItem =
-                            new System.Windows.Forms.ListViewItem(new string[] { group.Name, group.Host, Convert.ToString(group.Port), eventList });
-                        listViewItem.Tag = group;
-                        _listView.Items.Add(listViewItem);
-                        _existingNames.Add(group.Name);
-                    }
-                    else
-                    {
-                        string message = _resourceManager.GetString("EventGroup.CreateFail");
-                        string title = _resourceManager.GetString("EventGroup.ErrorTitle");
+                            string message = _resourceManager.GetString("EventGroup.CreateFail");
+                            string title = _resourceManager.GetString("EventGroup.ErrorTitle");
 
-                        MessageBox.Show(message, title);
+                            MessageBox.Show(message, title);
+                        }
                     }
                 }
             }
@@ -347,51 +349,53 @@ namespace VideoOS.Transact.ClientAdmin
                 // name list updated.
                 string groupName = group.Name;
 
-                VideoOs.Transact.ClientAdmin.EventGroupForm dialog = new VideoOs.Transact.ClientAdmin.EventGroupForm(group, events, _existingNames, allEvents);
-                dialog.DataModel = _dataModel;
-                System.Windows.Forms.DialogResult dlgResult = dialog.ShowDialog(this);
-                if (dlgResult == System.Windows.Forms.DialogResult.OK)
+                using (VideoOs.Transact.ClientAdmin.EventGroupForm dialog = new VideoOs.Transact.ClientAdmin.EventGroupForm(group, events, _existingNames, allEvents))
                 {
-                    bool updated = DataModel.UpdateEventGroup(dialog.TransactEventGroup, dialog.TransactEvents.ToArray());
-                    if (updated)
+                    dialog.DataModel = _dataModel;
+                    System.Windows.Forms.DialogResult dlgResult = dialog.ShowDialog(this);
+                    if (dlgResult == System.Windows.Forms.DialogResult.OK)
                     {
-                        System.Windows.Forms.ListViewItem listViewItem = _listView.SelectedItems[0];
-                        listViewItem.Tag = dialog.TransactEventGroup;
-                        listViewItem.SubItems[0] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, dialog.TransactEventGroup.Name);
-                        listViewItem.SubItems[1] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, dialog.TransactEventGroup.Host);
-                        listViewItem.SubItems[2] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, Convert.ToString(dialog.TransactEventGroup.Port));
-
-                        string eventList = "";
-                        if (dialog.TransactEventGroup.EventGroupCombinationMatchDefinition != "")
+                        bool updated = DataModel.UpdateEventGroup(dialog.TransactEventGroup, dialog.TransactEvents.ToArray());
+                        if (updated)
                         {
-                            eventList = dialog.TransactEventGroup.EventGroupCombinationMatchDefinition;
+                            System.Windows.Forms.ListViewItem listViewItem = _listView.SelectedItems[0];
+                            listViewItem.Tag = dialog.TransactEventGroup;
+                            listViewItem.SubItems[0] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, dialog.TransactEventGroup.Name);
+                            listViewItem.SubItems[1] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, dialog.TransactEventGroup.Host);
+                            listViewItem.SubItems[2] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, Convert.ToString(dialog.TransactEventGroup.Port));
+
+                            string eventList = "";
+                            if (dialog.TransactEventGroup.EventGroupCombinationMatchDefinition != "")
+                            {
+                                eventList = dialog.TransactEventGroup.EventGroupCombinationMatchDefinition;
+                            }
+                            else
+                            {
+                                foreach (Webservice.WSTransactEvent evt in dialog.TransactEvents)
+                                {
+                                    eventList = eventList + evt.Name + ", ";
+                                }
+                                if (eventList.Length > 0)
+                                    eventList = eventList.Substring(0, eventList.Length - 2);
+                            }
+                            listViewItem.SubItems[3] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, eventList);
+
+                            // On a rename the old name is swapped for the new one: renaming "A" to "B"
+                            // removes "A" from the list and adds "B". An unchanged name leaves the
+                            // list alone.
+                            if (groupName != dialog.TransactEventGroup.Name)
+                            {
+                                _existingNames.Remove(groupName);
+                                _existingNames.Add(dialog.TransactEventGroup.Name);
+                            }
                         }
                         else
                         {
-                            foreach (Webservice.WSTransactEvent evt in dialog.TransactEvents)
-                            {
-                                eventList = eventList + evt.Name + ", ";
-                            }
-                            if (eventList.Length > 0)
-                                eventList = eventList.Substring(0, eventList.Length - 2);
-                        }
-                        listViewItem.SubItems[3] = new System.Windows.Forms.ListViewItem.ListViewSubItem(listViewItem, eventList);
+                            string message = _resourceManager.GetString("EventGroup.UpdateFail");
+                            string title = _resourceManager.GetString("EventGroup.ErrorTitle");
 
-                        // On a rename the old name is swapped for the new one: renaming "A" to "B"
-                        // removes "A" from the list and adds "B". An unchanged name leaves the
-                        // list alone.
-                        if (groupName != dialog.TransactEventGroup.Name)
-                        {
-                            _existingNames.Remove(groupName);
-                            _existingNames.Add(dialog.TransactEventGroup.Name);
+                            MessageBox.Show(message, title);
                         }
-                    }
-                    else
-                    {
-                        string message = _resourceManager.GetString("EventGroup.UpdateFail");
-                        string title = _resourceManager.GetString("EventGroup.ErrorTitle");
-
-                        MessageBox.Show(message, title);
                     }
                 }
             }
