@@ -160,6 +160,11 @@ namespace VideoOs.Transact.ClientAdmin
             SetMatchStatus();
         }
 
+        private void _caseSensitiveCheckBox_CheckedChanged(object sender, EventArgs e)
+        {
+            SetMatchStatus();
+        }
+
         private void SetOKButtonStatus()
         {
             // OK needs a name, a search string and an event string; whitespace alone still counts
@@ -219,7 +224,7 @@ namespace VideoOs.Transact.ClientAdmin
                             }
                             // \Z anchors to the end, allowing only a final newline after the
                             // match; "abc" becomes "^abc\Z".
-                            regexString = "^" + regexString + "\\Z";
+                            regexString = "^" + System.Text.RegularExpressions.Regex.Escape(regexString) + "\\Z";
                             regex = new System.Text.RegularExpressions.Regex(regexString);
                             break;
 
@@ -382,6 +387,7 @@ namespace VideoOs.Transact.ClientAdmin
             resources.ApplyResources(this._caseSensitiveCheckBox, "_caseSensitiveCheckBox");
             this._caseSensitiveCheckBox.Name = "_caseSensitiveCheckBox";
             this._caseSensitiveCheckBox.UseVisualStyleBackColor = true;
+            this._caseSensitiveCheckBox.CheckedChanged += new System.EventHandler(this._caseSensitiveCheckBox_CheckedChanged);
             // 
             // label4
             // 

@@ -101,6 +101,7 @@ namespace Transact.Tests
         [InlineData("Simple", false, "void", "ITEM VOID 1.00", true)]
         [InlineData("Simple", true, "void", "ITEM VOID 1.00", false)]
         [InlineData("Exact", false, "TOTAL", "TOTAL 1.00", false)]
+        [InlineData("Exact", false, "TOTAL (2)", "total (2)", true)]
         [InlineData("Wildcards", false, "RET*", "return 3", true)]
         [InlineData("Regex", false, "(", "(", false)]
         public void PatternTesterMatchesTheTestTextAsTheServerMatchesLines(string searchType, bool caseSensitive, string search, string text, bool matches)
