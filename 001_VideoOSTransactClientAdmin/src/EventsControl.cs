@@ -244,87 +244,91 @@ namespace VideoOS.Transact.ClientAdmin
 		private void _addButton_Click(object sender, System.EventArgs e)
 		{
 
-			VideoOs.Transact.ClientAdmin.EventForm eventForm = new VideoOs.Transact.ClientAdmin.EventForm(_existingNames);
-			DialogResult res = eventForm.ShowDialog(this);
-			if (res == DialogResult.OK)
+			using (VideoOs.Transact.ClientAdmin.EventForm eventForm = new VideoOs.Transact.ClientAdmin.EventForm(_existingNames))
 			{
-				try
+				DialogResult res = eventForm.ShowDialog(this);
+				if (res == DialogResult.OK)
 				{
-					// A Guid.Empty result counts as failure. Otherwise the new id is stored on the
-					// event, so later edits, deletes and group lookups on this row use it.
-					Guid id = DataModel.CreateEvent(eventForm.TransactEvent);
-					if (id != Guid.Empty)
+					try
 					{
-						eventForm.TransactEvent.Id = id;
+						// A Guid.Empty result counts as failure. Otherwise the new id is stored on the
+						// event, so later edits, deletes and group lookups on this row use it.
+						Guid id = DataModel.CreateEvent(eventForm.TransactEvent);
+						if (id != Guid.Empty)
+						{
+							eventForm.TransactEvent.Id = id;
 
-						ListViewItem item = new ListViewItem(new string[] { eventForm.TransactEvent.Name, 
-                            eventForm.TransactEvent.SearchString, 
-                            eventForm.TransactEvent.CaseSensitive.ToString(),
-                            eventForm.TransactEvent.SearchType,
-                            eventForm.TransactEvent.EventString 
-                        });
+							ListViewItem item = new ListViewItem(new string[] { eventForm.TransactEvent.Name, 
+	                            eventForm.TransactEvent.SearchString, 
+	                            eventForm.TransactEvent.CaseSensitive.ToString(),
+	                            eventForm.TransactEvent.SearchType,
+	                            eventForm.TransactEvent.EventString 
+	                        });
 
-						item.Tag = eventForm.TransactEvent;
+							item.Tag = eventForm.TransactEvent;
 
-						_listView.Items.Add(item);
-						_existingNames.Add(eventForm.TransactEvent.Name);
+							_listView.Items.Add(item);
+							_existingNames.Add(eventForm.TransactEvent.Name);
+						}
+						else
+						{
+							string error = _resourceManager.GetString("Event.CreateFail");
+							string error1 = _resourceManager.GetString("Event.ErrorTitle");
+							MessageBox.Show(error,error1);
+						}
 					}
-					else
+					catch(Exception ex)
 					{
-						string error = _resourceManager.GetString("Event.CreateFail");
+						string error = _resourceManager.GetString("Event.CreateFail")+" "+ex.Message;
 						string error1 = _resourceManager.GetString("Event.ErrorTitle");
 						MessageBox.Show(error,error1);
-					}
-				}
-				catch(Exception ex)
-				{
-					string error = _resourceManager.GetString("Event.CreateFail")+" "+ex.Message;
-					string error1 = _resourceManager.GetString("Event.ErrorTitle");
-					MessageBox.Show(error,error1);
 
+					}
 				}
 			}
 		}
 
 		private void _editButton_Click(object sender, System.EventArgs e)
 		{
-			VideoOs.Transact.ClientAdmin.EventForm eventForm = new VideoOs.Transact.ClientAdmin.EventForm((WSTransactEvent)_listView.SelectedItems[0].Tag, _existingNames);
-			DialogResult res = eventForm.ShowDialog(this);
-			if (res == DialogResult.OK)
+			using (VideoOs.Transact.ClientAdmin.EventForm eventForm = new VideoOs.Transact.ClientAdmin.EventForm((WSTransactEvent)_listView.SelectedItems[0].Tag, _existingNames))
 			{
-				try
+				DialogResult res = eventForm.ShowDialog(this);
+				if (res == DialogResult.OK)
 				{
-					if(DataModel.UpdateEvent(eventForm.TransactEvent))
+					try
 					{
-						// On a rename the old name is swapped for the new one. For example,
-						// renaming Refund to Void leaves Void in _existingNames and frees Refund
-						// for reuse.
-						if(_listView.SelectedItems[0].SubItems[0].Text != eventForm.TransactEvent.Name)
+						if(DataModel.UpdateEvent(eventForm.TransactEvent))
 						{
-							_existingNames.Remove(_listView.SelectedItems[0].SubItems[0].Text);
-							_existingNames.Add(eventForm.TransactEvent.Name);
+							// On a rename the old name is swapped for the new one. For example,
+							// renaming Refund to Void leaves Void in _existingNames and frees Refund
+							// for reuse.
+							if(_listView.SelectedItems[0].SubItems[0].Text != eventForm.TransactEvent.Name)
+							{
+								_existingNames.Remove(_listView.SelectedItems[0].SubItems[0].Text);
+								_existingNames.Add(eventForm.TransactEvent.Name);
+							}
+							// The row takes the dialog's event object and all five cells are
+							// rewritten, since any field may have changed.
+							_listView.SelectedItems[0].Tag = eventForm.TransactEvent;
+							_listView.SelectedItems[0].SubItems[0].Text = eventForm.TransactEvent.Name;
+	                        _listView.SelectedItems[0].SubItems[1].Text = eventForm.TransactEvent.SearchString;
+	                        _listView.SelectedItems[0].SubItems[2].Text = eventForm.TransactEvent.CaseSensitive.ToString();
+							_listView.SelectedItems[0].SubItems[3].Text = eventForm.TransactEvent.SearchType;
+							_listView.SelectedItems[0].SubItems[4].Text = eventForm.TransactEvent.EventString;
 						}
-						// The row takes the dialog's event object and all five cells are
-						// rewritten, since any field may have changed.
-						_listView.SelectedItems[0].Tag = eventForm.TransactEvent;
-						_listView.SelectedItems[0].SubItems[0].Text = eventForm.TransactEvent.Name;
-                        _listView.SelectedItems[0].SubItems[1].Text = eventForm.TransactEvent.SearchString;
-                        _listView.SelectedItems[0].SubItems[2].Text = eventForm.TransactEvent.CaseSensitive.ToString();
-						_listView.SelectedItems[0].SubItems[3].Text = eventForm.TransactEvent.SearchType;
-						_listView.SelectedItems[0].SubItems[4].Text = eventForm.TransactEvent.EventString;
+						else
+						{
+							string error = _resourceManager.GetString("Event.UpdateFail");
+							string error1 = _resourceManager.GetString("Event.ErrorTitle");
+							MessageBox.Show(error,error1);
+						}
 					}
-					else
+					catch(Exception ex)
 					{
-						string error = _resourceManager.GetString("Event.UpdateFail");
+						string error = _resourceManager.GetString("Event.UpdateFail")+" "+ex.Message;
 						string error1 = _resourceManager.GetString("Event.ErrorTitle");
 						MessageBox.Show(error,error1);
 					}
-				}
-				catch(Exception ex)
-				{
-					string error = _resourceManager.GetString("Event.UpdateFail")+" "+ex.Message;
-					string error1 = _resourceManager.GetString("Event.ErrorTitle");
-					MessageBox.Show(error,error1);
 				}
 			}
 		}
