@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using VideoOS.CommonUtility.Plugin;
@@ -32,8 +33,9 @@ namespace VideoOS.Transact.ClientAdmin
                                                  @"*.dll", typeof(IConfigUIFactory), false, false, true);
                     _factories = PluginManager.LoadedPlugins;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Trace.WriteLine("Loading admin plugins failed: " + ex);
                     _factories = null;
                 }
 
