@@ -446,9 +446,13 @@ namespace VideoOS.Transact.ClientAdmin
                     }
                     else
                     {
-                        // Event group changes are not part of this check, so an edit that only
-                        // changes groups is not saved.
-                        if (!IsSourceUpdated(sourceName, daysToStore, configId, properties))
+                        // Event group changes are compared against the stored groups, so an edit
+                        // that only changes groups is saved too.
+                        Guid[] orgGroups = _dataModel.GetEventGroupIdsForSource(Source.Id);
+                        List<Guid> orgGroupList = orgGroups != null ? new List<Guid>(orgGroups) : new List<Guid>();
+                        bool groupsChanged = orgGroupList.Count != eventGroupsForSource.Count ||
+                                             !orgGroupList.TrueForAll(eventGroupsForSource.Contains);
+                        if (!groupsChanged && !IsSourceUpdated(sourceName, daysToStore, configId, properties))
                         {
                             return true;
                         }
@@ -542,9 +546,13 @@ namespace VideoOS.Transact.ClientAdmin
             Icon = VersionConstants.TransactIcon;
 			_sourceConfigurationControl.dataModel = _dataModel;
 			_eventGroups = _dataModel.GetEventGroups();
-			// The result is ignored. On failure the property control stays null, and code below
-			// that uses it throws.
+			// On failure the property control stays null, so the dialog is closed as cancelled.
 			bool OK = SetSourcePropertyUI();
+			if (!OK)
+			{
+				DialogResult = DialogResult.Cancel;
+				return;
+			}
 			SetData();
 			List<Guid> eventGroupsList = new List<Guid>();
 			if (Source != null)
