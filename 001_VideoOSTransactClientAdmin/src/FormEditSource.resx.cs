@@ -246,7 +246,7 @@ namespace VideoOs.Transact.ClientAdmin
             }
             _eventGroupsMatchTextBox.Text = transactEventGroup.EventGroupCombinationMatchDefinition;
             _eventGroupsEventStringTextBox.Text = transactEventGroup.EventGroupCombinationMatchEventString;
-            if (transactEventGroup.EventGroupCombinationMatchDefinition == "")
+            if (string.IsNullOrEmpty(transactEventGroup.EventGroupCombinationMatchDefinition))
             {
                 _eventsRadioButton.Checked = true;
                 _eventsCheckedListBox.Enabled = true;
