@@ -173,6 +173,7 @@ namespace VideoOS.Transact.ClientAdmin
             {
                 MessageBox.Show(this, ex.Message);
             }
+            _okButton.Enabled = (_sourceProviderComboBox.SelectedIndex >= 0 && _nameTextBox.Text.Length >  0);
         }
 
         internal VideoOS.Transact.AdminClientsUtil.DataModel DataModel{ get {return _dataModel;}}
