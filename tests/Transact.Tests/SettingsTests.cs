@@ -1,3 +1,4 @@
+using System.Data.SqlClient;
 using VideoOS.Transact.Data;
 using VideoOS.Transact.Util;
 using Xunit;
@@ -18,6 +19,9 @@ namespace Transact.Tests
                 Assert.DoesNotContain("secret", TransactGlobals.ConnectionString);
                 Assert.Equal("Data Source='127.0.0.1,14330';initial catalog='db';user id='sa';password='secret'",
                     TransactDbConnectionManager.LoadAndDecryptConnectionString());
+
+                TransactDbConnectionManager.SaveAndEncryptConnectionString("127.0.0.1,14330", "db", "sa", "it's;x");
+                Assert.Equal("it's;x", new SqlConnectionStringBuilder(TransactDbConnectionManager.LoadAndDecryptConnectionString()).Password);
             }
             finally
             {

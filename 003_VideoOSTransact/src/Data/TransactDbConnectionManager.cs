@@ -117,6 +117,19 @@ namespace VideoOS.Transact.Data
                 con.Close();
         }
         
+        /// <summary>
+        /// Fills FormatConnectionString, with each apostrophe doubled so that a value stays inside
+        /// its quotes.
+        /// </summary>
+        public static string FormatConnection(string serverName, string databaseName, string userName, string password)
+        {
+            return string.Format(FormatConnectionString,
+                (serverName ?? string.Empty).Replace("'", "''"),
+                (databaseName ?? string.Empty).Replace("'", "''"),
+                (userName ?? string.Empty).Replace("'", "''"),
+                (password ?? string.Empty).Replace("'", "''"));
+        }
+
         #region Encrypt/Decrypt of Connection String
         /// <summary>
         /// Encrypt and save the connection string in the registry
@@ -126,11 +139,7 @@ namespace VideoOS.Transact.Data
             string userName,
             string password)
         {
-            string connection = string.Format(FormatConnectionString,
-                serverName,
-                databaseName,
-                userName,
-                password);
+            string connection = FormatConnection(serverName, databaseName, userName, password);
 
             byte[] encrypted = TransactEncryption.DesEncrypt(ASCIIEncoding.ASCII.GetBytes(connection),
                                         ASCIIEncoding.ASCII.GetBytes(TransactGlobals.ConnectionEncryptionKey),
@@ -180,7 +189,11 @@ namespace VideoOS.Transact.Data
             if (shouldOpen)
             {
                 // Open Database connection
-                OpenConnection(connection);
+                if (!OpenConnection(connection))
+                {
+                    connection.Dispose();
+                    throw new InvalidOperationException("Failed to open DataBase connection");
+                }
             }
 
             return connection;
