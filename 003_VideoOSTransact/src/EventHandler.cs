@@ -35,10 +35,17 @@ namespace VideoOS.Transact
                 // the elements from the list when they are processed.
                 while (!_stop)
                 {
-                    while (_eventList.Count > 0)
+                    while (true)
                     {
-                        EventHandleObject eventHandleObject = _eventList[0];
-                        _eventList.RemoveAt(0);
+                        EventHandleObject eventHandleObject;
+                        lock (_eventList)
+                        {
+                            if (_eventList.Count == 0) break;
+                            eventHandleObject = _eventList[0];
+                            _eventList.RemoveAt(0);
+                        }
+                        try
+                        {
 
                         // get all events from the event groups
                         ITransactEventConfigurations allEventConfigurations = TransactServer.GetInstance().EventConfigurations;
@@ -117,6 +124,11 @@ namespace VideoOS.Transact
                             }
                             removeEventGroupsThatMayTriggerEvents.Clear();
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            TransactLogger.LogDebug("Event Handler - Failed to handle event(" + eventHandleObject.EventString + "): " + ex.Message);
+                        }
                     }
                     Thread.Sleep(10);
                 }
@@ -125,9 +137,12 @@ namespace VideoOS.Transact
             {
                 TransactLogger.LogDebug("Closing Event Handler - Failure: "+ ex.Message);
             }
+            lock (_eventList)
+            {
             foreach (EventHandleObject handleObj in _eventList)
             {
                 TransactLogger.LogDebug("Closing Event Handler - Event not send: " + handleObj.EventString);
+            }
             }
         }
 
@@ -144,7 +159,10 @@ namespace VideoOS.Transact
         /// <returns>Add a new EventHandleObject to the list of objects to evaluate</returns>
         private void AddEventObject(object from, NewEventObjEventArgs args)
         {
-            _eventList.Add(args.EventHandleObject);
+            lock (_eventList)
+            {
+                _eventList.Add(args.EventHandleObject);
+            }
         }
 
         /// <summary>
