@@ -62,7 +62,7 @@ namespace VideoOS.Transact.Reader
         {
             DateTime start = new DateTime(day.Year, day.Month, day.Day);
 
-            TimeSpan span = new TimeSpan(0,23,59,59,999);
+            TimeSpan span = new TimeSpan(0,23,59,59,997);
 
             DateTime end = start + span;
 
