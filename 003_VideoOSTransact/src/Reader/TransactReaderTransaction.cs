@@ -69,7 +69,7 @@ namespace VideoOS.Transact.Reader
                     if (_lines.Count > 0)
                     {
                         ITransactReaderLine last = _lines[_lines.Count - 1];
-                        _endTime = last.TimeStamp;
+                        return last.TimeStamp;
                     }
                     
                 }
