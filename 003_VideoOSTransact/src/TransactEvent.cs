@@ -146,7 +146,7 @@ namespace VideoOS.Transact
                     search = WildCardRegEx.WildcardToRegex(search);
                     break;
                 case SearchTypes.Exact:
-                    search = "^" + search + @"\z";
+                    search = "^" + Regex.Escape(search) + @"\z";
                     break;
             }
             return search;

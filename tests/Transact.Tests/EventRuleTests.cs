@@ -22,6 +22,7 @@ namespace Transact.Tests
             Assert.False(Event("REFUND ?#*", SearchTypes.Wildcards, false).ShouldSendEvent("refund 9x"));
             Assert.True(Event("NO SALE", SearchTypes.Exact, false).ShouldSendEvent("no sale"));
             Assert.False(Event("NO SALE", SearchTypes.Exact, false).ShouldSendEvent("NO SALE 2"));
+            Assert.True(Event("TOTAL (2)", SearchTypes.Exact, false).ShouldSendEvent("total (2)"));
             Assert.True(Event("^DRAWER \\d+ OPEN", SearchTypes.Regex, true).ShouldSendEvent("DRAWER 3 OPEN"));
             Assert.False(Event("[", SearchTypes.Regex, true).ShouldSendEvent("["));
         }
