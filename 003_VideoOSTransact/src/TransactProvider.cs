@@ -80,7 +80,7 @@ namespace VideoOS.Transact
 		}
         internal int Add(ITransactProvider provider)
         {
-            if (provider == null || _nameList.ContainsKey(provider.Name))
+            if (provider == null || _nameList.ContainsKey(provider.Name) || _idList.ContainsKey(provider.Id))
                 throw new ArgumentException();
             _nameList[provider.Name] = provider;
             _idList[provider.Id] = provider;
@@ -334,7 +334,14 @@ namespace VideoOS.Transact
                         {
                             foreach (ITransactProvider provider in dllProviders)
                             {   //add all new providers
-                                providers.Add(provider);
+                                try
+                                {
+                                    providers.Add(provider);
+                                }
+                                catch (ArgumentException ex)
+                                {
+                                    TransactLogger.LogException("Failed to add provider from file " + sDll, ex);
+                                }
                             }
                         }
                     }
@@ -407,7 +414,16 @@ namespace VideoOS.Transact
                     {
                         ITransactProvider provider = CreateProvider(server, pn);
                         if (provider != null)
-                            providers.Add(provider);
+                        {
+                            try
+                            {
+                                providers.Add(provider);
+                            }
+                            catch (ArgumentException ex)
+                            {
+                                TransactLogger.LogException("Failed to add provider " + pn, ex);
+                            }
+                        }
                     }
                 }
             }
