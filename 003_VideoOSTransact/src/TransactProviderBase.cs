@@ -99,12 +99,12 @@ namespace VideoOS.Transact
             get
             {
                 // Lazy load: an empty collection is created first and then replaced by whatever
-                // FetchConfigurations returns, which can be null, so this getter may still return
-                // null.
+                // FetchConfigurations returns; when that is null an empty collection is kept.
                 if (_sourceConfigurations == null)
                 {
                     _sourceConfigurations = new TransactSourceConfigurations();
-                    FetchConfigurations();
+                    if (!FetchConfigurations())
+                        _sourceConfigurations = new TransactSourceConfigurations();
                 }
 
                 return _sourceConfigurations;
@@ -438,6 +438,11 @@ namespace VideoOS.Transact
             catch (Exception ex)
             {
                 TransactLogger.LogException("Failed to create Source-Instance for Source-ID " + sourceId, ex);
+                return null;
+            }
+
+            if (source == null)
+            {
                 return null;
             }
 
