@@ -126,6 +126,7 @@ namespace VideoOS.Transact
 
 				if (channelType == null || channelType.Trim() == String.Empty)
 					channelType = TCP_CHANNELTYPE;
+				channelType = channelType.ToLowerInvariant();
 
 				IServerChannelSinkProvider serverSinkProvider;
 				if (channelType == HTTP_CHANNELTYPE)
@@ -232,6 +233,8 @@ namespace VideoOS.Transact
 		/// <returns></returns>
 		public static ITransactServer GetRemoteRetailServer(string host, string portNumber, string channelType)
 		{
+			if (channelType != null)
+				channelType = channelType.ToLowerInvariant();
 			string channelToUse = (channelType == HTTP_CHANNELTYPE) ? "http client" : "tcp client";
 
 			IChannel channel = ChannelServices.GetChannel(channelToUse);
