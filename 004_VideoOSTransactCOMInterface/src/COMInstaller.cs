@@ -91,16 +91,21 @@ namespace VideoOS.Transact.COMInterface
 				ProcessStartInfo startInfo = new ProcessStartInfo(filePath, arguments);
 				startInfo.UseShellExecute = false;
 				startInfo.CreateNoWindow = true;
-				Process process = Process.Start(startInfo);
-				// WaitForExit returns false if GacUtil has not exited within 10000 ms (10 s); the
-				// process is then killed and the timeout is reported through the catch below. The
-				// exit code is never read, so a GacUtil run that exits with an error still counts
-				// as success.
-				successfull = process.WaitForExit(10000);
-				if (!successfull)
+				using (Process process = Process.Start(startInfo))
 				{
-					process.Kill();
-					throw new ApplicationException("GacUtil.exe failed");
+					// WaitForExit returns false if GacUtil has not exited within 10000 ms (10 s); the
+					// process is then killed and the timeout is reported through the catch below. A
+					// non-zero exit code is reported the same way.
+					successfull = process.WaitForExit(10000);
+					if (!successfull)
+					{
+						process.Kill();
+						throw new ApplicationException("GacUtil.exe failed");
+					}
+					if (process.ExitCode != 0)
+					{
+						throw new ApplicationException("GacUtil.exe failed");
+					}
 				}
 			}
 			catch (Exception ex)
