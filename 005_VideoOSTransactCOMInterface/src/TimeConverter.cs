@@ -5,7 +5,7 @@ namespace VideoOS.Transact.COMInterface
     public class TimeConverter
     {
         /// <summary>
-        /// _dt1970 is the Unix epoch converted to local time, so the double and string conversions
+        /// _dt1970 is the Unix epoch converted to local standard time, so the double and string conversions
         /// produce local times. FromLong uses 1601 without any zone adjustment.
         /// </summary>
         protected static readonly DateTime _dt1970;
@@ -13,7 +13,7 @@ namespace VideoOS.Transact.COMInterface
 
         static TimeConverter()
         {
-            _dt1970 = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            _dt1970 = DateTime.SpecifyKind(new DateTime(1970, 1, 1) + TimeZoneInfo.Local.BaseUtcOffset, DateTimeKind.Local);
             _dt1601 = new DateTime(1601, 1, 1);
         }
 
