@@ -142,7 +142,7 @@ namespace VideoOs.Transact.Installer
         public static bool ExistDatabase(string sqlInstance, string databaseName, DatabaseInstallationControl DBInstallControl)
         {
             SqlConnection con = new SqlConnection();
-            con.ConnectionString = String.Format(TransactDbConnectionManager.FormatConnectionString, sqlInstance, databaseName, DBInstallControl.DBLoginID, DBInstallControl.DBPassword);
+            con.ConnectionString = TransactDbConnectionManager.FormatConnection(sqlInstance, databaseName, DBInstallControl.DBLoginID, DBInstallControl.DBPassword);
             con.Open();
 
             if (con.State == ConnectionState.Open)
@@ -167,7 +167,7 @@ namespace VideoOs.Transact.Installer
                 string DBLoginPass = "<sa-password>";
                 string DBLoginID = "sa";
                 SqlConnection con = new SqlConnection();                
-                con.ConnectionString = String.Format(TransactDbConnectionManager.FormatConnectionString, sqlInstance, databaseName, DBLoginID, DBLoginPass);
+                con.ConnectionString = TransactDbConnectionManager.FormatConnection(sqlInstance, databaseName, DBLoginID, DBLoginPass);
                 con.Open();
                 string sql = "SELECT COLUMN_NAME FROM INFORMATION_SCHEMA.Columns WHERE TABLE_NAME = 'sources'";
                 SqlCommand cmd = new SqlCommand(sql, con);
@@ -199,9 +199,9 @@ namespace VideoOs.Transact.Installer
         /// drop the constraints and indexes that depend on the id columns, build an int-to-Guid
         /// map, rewrite every referencing column, then rebuild keys, indexes and foreign keys. The
         /// drop steps pass continueOnError = true, so objects that are already gone are skipped.
-        /// The conversion steps fail hard, and only a SqlException is caught. ExecuteSQL wraps its
-        /// errors in an ApplicationException, so a failed conversion step escapes this method
-        /// instead of returning false.
+        /// The conversion steps fail hard. ExecuteSQL wraps its errors in an ApplicationException,
+        /// which is caught here with any other error, so a failed conversion step shows a message
+        /// and returns false.
         /// </summary>
         public static bool UpdateTransact22Database(string sqlInstance, string databaseName, DatabaseInstallationControl DBInstallControl)
         {
@@ -211,7 +211,7 @@ namespace VideoOs.Transact.Installer
             string DBLoginPass = "<sa-password>";
             string DBLoginID = "sa";
             SqlConnection con = new SqlConnection();
-            string ConStr = String.Format(TransactDbConnectionManager.FormatConnectionString, sqlInstance, databaseName, DBLoginID, DBLoginPass);
+            string ConStr = TransactDbConnectionManager.FormatConnection(sqlInstance, databaseName, DBLoginID, DBLoginPass);
             con.ConnectionString = ConStr;
             try
             {
@@ -392,7 +392,7 @@ namespace VideoOs.Transact.Installer
                 DBInstallControl.progress = 100;
                 #endregion
             }
-            catch (SqlException ex)
+            catch (Exception ex)
             {
                 MessageBox.Show(Resource.DBUpdate22Fail + NewLine + ex.Message, VersionConstants.ProductNameFull, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
@@ -524,7 +524,7 @@ namespace VideoOs.Transact.Installer
 
         private static void ExecuteSQL(string sql, string serverName, string databaseName, string userName, string password, bool continueOnError)
         {
-            ExecuteSQL(sql, String.Format(TransactDbConnectionManager.FormatConnectionString, serverName, databaseName, userName, password), continueOnError);
+            ExecuteSQL(sql, TransactDbConnectionManager.FormatConnection(serverName, databaseName, userName, password), continueOnError);
         }
 
         private static void ExecuteSQL(string sql, string connectionstring, bool continueOnError)
@@ -606,13 +606,11 @@ namespace VideoOs.Transact.Installer
                     
                 if (posGo != -1)
                 {
-                    // Cuts one character short of the separator, which drops the line break in
-                    // front of it. Where the match is "GO\r" at the very start of the text, posGo
-                    // is 0 and Substring throws.
-                    statement = remainingSQL.Substring(0, posGo-1);
-                    // A batch shorter than two characters makes Substring(0, 2) throw, so an empty
-                    // piece between two separators stops the whole script.
-                    if (statement.Substring(0,2) == "\r\n")
+                    // Cuts at the separator. A line break left in front of it stays in the batch,
+                    // which is harmless to the server.
+                    statement = remainingSQL.Substring(0, posGo);
+                    // A leading line break is trimmed from the batch.
+                    if (statement.StartsWith("\r\n", StringComparison.Ordinal))
                         statement = statement.Substring(2);
                     // Skips the three characters of the match. For "\nGO" or "\rGO" the rest of
                     // the GO line stays at the front of the next batch, and the leading CR/LF is
@@ -632,14 +630,15 @@ namespace VideoOs.Transact.Installer
                 if (posGo != -1)
                 {
                     statement = statement.Substring(0, posGo) + statement.Substring(statement.IndexOf("*/") + 2);
-                    if (statement.Substring(0, 2) == "\r\n")
+                    if (statement.StartsWith("\r\n", StringComparison.Ordinal))
                         statement = statement.Substring(2);
                 }
 
 
                 // Every batch opens its own connection, so session settings such as SET options or
                 // temp tables do not carry over from one batch to the next.
-                ExecuteSQL(statement,  serverName , databaseName , userName , password , continueOnError );
+                if (statement.Trim() != "")
+                    ExecuteSQL(statement,  serverName , databaseName , userName , password , continueOnError );
             }
         }
 

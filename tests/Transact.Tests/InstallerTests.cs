@@ -33,6 +33,21 @@ namespace Transact.Tests
             Assert.Equal(DatabaseFixture.Instance, new SqlConnectionStringBuilder(TransactDbConnectionManager.LoadAndDecryptConnectionString()).DataSource);
         }
 
+        [Fact]
+        public void ScriptWithUnixLineEndingsRunsEachBatchWhole()
+        {
+            string script = Path.GetTempFileName();
+            File.WriteAllText(script, "SELECT (1)\nGO\nSELECT (2)\n");
+            try
+            {
+                DatabaseInstall.ExecuteSQLScriptFile(script, DatabaseFixture.Instance, "master", DatabaseFixture.Login, DatabaseFixture.Password, false);
+            }
+            finally
+            {
+                File.Delete(script);
+            }
+        }
+
         [Theory]
         [InlineData("aB1!x", false)]     // shorter than six characters, though of all four kinds
         [InlineData("abcDEF", false)]    // two kinds only
