@@ -233,7 +233,7 @@ namespace VideoOs.Transact.Installer
             {
                 // The last local server in sorted order ends up selected, overriding the default
                 // first entry.
-                if (s.StartsWith(Environment.MachineName))
+                if (s == Environment.MachineName || s.StartsWith(Environment.MachineName + "\\"))
                 {
                     _databasesComboBox.SelectedItem = s;
                     // Only an exact match on the instance this installer creates blocks a new
@@ -318,18 +318,20 @@ namespace VideoOs.Transact.Installer
                         EscapeQuotedArgument(_saPassword.Text), // SQL sa password
                         EscapeQuotedArgument(_sqlUsersComboBox.Text), EscapeQuotedArgument(_sqlUsersComboBox.Text), EscapeQuotedArgument(_sqlUsersComboBox.Text)); // SQL windows username - same for all 3
 
-                Process p = new Process();
-                p.StartInfo.FileName = databaseInstaller;
-                p.StartInfo.Arguments = arguments;
-                p.StartInfo.UseShellExecute = false;
-                p.Start();
-                // Blocks the calling thread until the installer exits; any nonzero exit code
-                // counts as failure without a message.
-                p.WaitForExit();
-                int exitCode = p.ExitCode;
-                if (exitCode != 0)
+                using (Process p = new Process())
                 {
-                    return false;
+                    p.StartInfo.FileName = databaseInstaller;
+                    p.StartInfo.Arguments = arguments;
+                    p.StartInfo.UseShellExecute = false;
+                    p.Start();
+                    // Blocks the calling thread until the installer exits; any nonzero exit code
+                    // counts as failure without a message.
+                    p.WaitForExit();
+                    int exitCode = p.ExitCode;
+                    if (exitCode != 0)
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception ex)
