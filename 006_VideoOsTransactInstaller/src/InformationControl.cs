@@ -266,10 +266,15 @@ namespace VideoOs.Transact.Installer
                     }
                 }
             }
-            catch { }
+            catch (Exception exc)
+            {
+                MessageBox.Show(this, _resourceManager.GetString("GeneralError") + Environment.NewLine + exc.Message, VersionConstants.ProductNameFull, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                TransactGlobals.TransactSOAPServicePort = Convert.ToString(_servicePortNUD.Value);
+                return false;
+            }
 
-            // Also reached when the scan throws, because the empty catch swallows the error, so a
-            // failed scan counts as a free port.
+            // Reached only when the scan completes without finding the port held by another
+            // program.
             TransactGlobals.TransactSOAPServicePort = Convert.ToString(_servicePortNUD.Value);
             return true;
         }
