@@ -34,12 +34,14 @@ namespace VideoOs.Transact.Installer
                 psi.UseShellExecute = false;
                 psi.CreateNoWindow = true;
                 psi.WorkingDirectory = currentExecutablePath;
-                Process install = Process.Start(psi);
-                // Blocks the UI thread until setup finishes, which is why the caller disables
-                // every button first.
-                install.WaitForExit();
-                if (install.ExitCode != 0)
-                    return false;
+                using (Process install = Process.Start(psi))
+                {
+                    // Blocks the UI thread until setup finishes, which is why the caller disables
+                    // every button first.
+                    install.WaitForExit();
+                    if (install.ExitCode != 0)
+                        return false;
+                }
 
                 try
                 {
