@@ -64,8 +64,8 @@ namespace VideoOS.Transact.Providers.GenericXml
 
         if (I != -1)
         {
-          Line = Working.Substring(0, I - 1);
-          if (Line.Substring(0, 2) == "\r\n")
+          Line = Working.Substring(0, I);
+          if (Line.StartsWith("\r\n"))
             Line = Line.Substring(2);
 
           Working = Working.Substring(I + 3);
@@ -84,12 +84,13 @@ namespace VideoOS.Transact.Providers.GenericXml
         if (I != -1)
         {
           Line = Line.Substring(0, I) + Line.Substring(Line.IndexOf("*/") + 2);
-          if (Line.Substring(0, 2) == "\r\n")
+          if (Line.StartsWith("\r\n"))
             Line = Line.Substring(2);
         }
 
         // Execute Single GO Statement
-        ExecuteSQL(Line);
+        if (Line.Trim() != "")
+          ExecuteSQL(Line);
       }
     }
 
@@ -253,6 +254,7 @@ namespace VideoOS.Transact.Providers.GenericXml
       if (result == null)
       {
         TransactLogger.LogWarning(string.Format("Failed to fetch LineId for SourceId {0} and transactId {1}", sourceId, transactId));
+        throw new InvalidOperationException(string.Format("Failed to fetch LineId for SourceId {0} and transactId {1}", sourceId, transactId));
       }
 
       DataRow row = result.Tables[0].Rows[0];
