@@ -187,6 +187,8 @@ namespace VideoOS.Transact.Providers.ClientTcp
                                 else
                                     Thread.Sleep(10);
                                 _readBytesCount = _readStream.Read(_buffer, 0, ClientTcpConstants.RECEIVE_BUFFERSIZE);
+                                if (_readBytesCount > 0)
+                                    _idleSince = DateTime.Now;
                                 if (_readBytesCount == 0)
                                 {
                                     break;
@@ -246,6 +248,7 @@ namespace VideoOS.Transact.Providers.ClientTcp
             _reconnectTimer.Change(-1,-1);
             _reconnectTimer.Dispose();
             _reconnectTimer = null;
+            CloseConnection();
             TransactLogger.LogDebug("TCPClient ReadAndHandle ended: " + _host + ":" + _port);
         }
 
