@@ -34,6 +34,9 @@ namespace VideoOS.Transact.Providers.SerialPort
         DataReceivedCallBack _dataReceivedHandler;
         SerCommAsync _serComm;
         System.Threading.Timer _inputTimer; // Check input state
+        readonly object _portLock = new object(); // Guards replacing and closing of _serComm
+        readonly object _timerLock = new object(); // Guards _inputTimer and _stopped
+        volatile bool _stopped; // Set by Stop so no timer is armed afterwards
         #endregion Variables
 
         #region Properties
@@ -233,9 +236,13 @@ namespace VideoOS.Transact.Providers.SerialPort
             try
             {
                 TransactLogger.LogDebug("SerialPortDataReceiver.Start()");
+                _stopped = false;
                 // StartSerial catches errors from opening the port itself. An exception reaching
                 // this catch comes from building or configuring the port object.
-                StartSerial();
+                lock (_portLock)
+                {
+                    StartSerial();
+                }
             }
             catch (System.Exception ex)
             {
@@ -257,8 +264,15 @@ namespace VideoOS.Transact.Providers.SerialPort
             TransactLogger.LogDebug("SerialPortDataReceiver.Stop()");
             // The timer is deleted first so OnTimer cannot restart the port while it is being
             // closed.
-            DeleteTimer();
-            StopSerial();
+            lock (_timerLock)
+            {
+                _stopped = true;
+                DeleteTimer();
+            }
+            lock (_portLock)
+            {
+                StopSerial();
+            }
         }
         #endregion Transact methods
 
@@ -383,10 +397,13 @@ namespace VideoOS.Transact.Providers.SerialPort
         /// </summary>
         private void DeleteTimer()
         {
-            if (_inputTimer != null)
+            lock (_timerLock)
             {
-                _inputTimer.Dispose();
-                _inputTimer = null;
+                if (_inputTimer != null)
+                {
+                    _inputTimer.Dispose();
+                    _inputTimer = null;
+                }
             }
         }
 
@@ -395,11 +412,16 @@ namespace VideoOS.Transact.Providers.SerialPort
         /// </summary>
         private void StartTimer()
         {
-            if (_inputTimer == null)
-                CreateTimer();
-            // Period Infinite makes it one-shot. OnTimer must call StartTimer again to keep
-            // checking.
-            _inputTimer.Change(_liveCheckInterval, Timeout.Infinite);
+            lock (_timerLock)
+            {
+                if (_stopped)
+                    return;
+                if (_inputTimer == null)
+                    CreateTimer();
+                // Period Infinite makes it one-shot. OnTimer must call StartTimer again to keep
+                // checking.
+                _inputTimer.Change(_liveCheckInterval, Timeout.Infinite);
+            }
         }
 
         /// <summary>
@@ -407,8 +429,11 @@ namespace VideoOS.Transact.Providers.SerialPort
         /// </summary>
         private void StopTimer()
         {
-            if (_inputTimer != null)
-                _inputTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            lock (_timerLock)
+            {
+                if (_inputTimer != null)
+                    _inputTimer.Change(Timeout.Infinite, Timeout.Infinite);
+            }
         }
 
         /// <summary>
@@ -417,21 +442,26 @@ namespace VideoOS.Transact.Providers.SerialPort
         /// <param name="state"></param>
         private void OnTimer(Object state)
         {
-            // Check serial input state
-            if (IsRunning)
+            lock (_portLock)
             {
-                // The port is online, so the timer is re-armed and nothing else is done.
-                StartTimer();
-                return;
-            }
+                if (_stopped)
+                    return;
+                // Check serial input state
+                if (IsRunning)
+                {
+                    // The port is online, so the timer is re-armed and nothing else is done.
+                    StartTimer();
+                    return;
+                }
 
-            // Serial input not running - restart serial input
-            string warning = "Restarting serial comm. on timer";
-            TransactLogger.LogDebug(warning);
-            StopSerial();
-            // StartSerial re-arms the timer, so checking continues even if this restart fails
-            // again.
-            StartSerial();
+                // Serial input not running - restart serial input
+                string warning = "Restarting serial comm. on timer";
+                TransactLogger.LogDebug(warning);
+                StopSerial();
+                // StartSerial re-arms the timer, so checking continues even if this restart fails
+                // again.
+                StartSerial();
+            }
         }
 
         /// <summary>
@@ -440,12 +470,13 @@ namespace VideoOS.Transact.Providers.SerialPort
         private void HandleData()
         {
             byte[] buffer = GetQueue();
-            // The handler is read twice without a local copy, so a handler removed between the
-            // check and the call can leave a null call.
-            if (_dataReceivedHandler != null)
+            // The handler is read once into a local copy, so a handler removed between the
+            // check and the call cannot leave a null call.
+            DataReceivedCallBack handler = _dataReceivedHandler;
+            if (handler != null)
             {
                 // The buffer is a new array and is never reused by the receiver.
-                _dataReceivedHandler(new DataReceivedEventArgs(buffer));
+                handler(new DataReceivedEventArgs(buffer));
             }
         }
         #endregion Private methods
