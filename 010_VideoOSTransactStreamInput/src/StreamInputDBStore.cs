@@ -20,6 +20,7 @@ namespace VideoOS.Transact.StreamInput
         private int _transId = 0;
         private int _lineNumber = 0;
         private bool _inTransaction = false;
+        private readonly object _transactionLock = new object();
 
         /// <summary>
         /// In seconds; used only when there is no start mask, to close a transaction after two
@@ -187,7 +188,10 @@ namespace VideoOS.Transact.StreamInput
 
         private void OnLongTransactionTimer(Object state)
         {
-            EndTransaction();
+            lock (_transactionLock)
+            {
+                EndTransaction();
+            }
         }
 
         private void StartLongTransactionTimer()
@@ -219,44 +223,45 @@ namespace VideoOS.Transact.StreamInput
         internal bool InsertLineList(string[] lines)
         {
             bool success = true;
-            for (int i = 0; i < lines.Length; i++)
-            {
-                string line = lines[i];
+            lock (_transactionLock)
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    string line = lines[i];
 
-                // Did we start a transaction?
-                if (Parser.IsStartTransaction(line))
-                {
-                    StartTransaction();
-                }
-
-                if (!IsInTransaction())
-                {
-                    TransactLogger.LogDebug("StreamInputDBStore.InsertLineList: Not in transaction - line ignored : " + line);
-                }
-                else
-                {
-                    // Create a new transaction if this is needed.
-                    if (NewTransactionIfNeeded() < 1)
+                    // Did we start a transaction?
+                    if (Parser.IsStartTransaction(line))
                     {
-                        // could not create a new transaction - abort inserting!
-                        return false;
+                        StartTransaction();
                     }
 
-                    // Insert the line into the transaction
-                    if (InsertTransactionLine(line) < 0)
+                    if (!IsInTransaction())
                     {
-                        success = false;
+                        TransactLogger.LogDebug("StreamInputDBStore.InsertLineList: Not in transaction - line ignored : " + line);
                     }
-
-                    StartLongTransactionTimer();
-
-                    // Is that the end of a transaction?
-                    if (Parser.IsEndTransaction(line))
+                    else
                     {
-                        EndTransaction();
+                        // Create a new transaction if this is needed.
+                        if (NewTransactionIfNeeded() < 1)
+                        {
+                            // could not create a new transaction - abort inserting!
+                            return false;
+                        }
+
+                        // Insert the line into the transaction
+                        if (InsertTransactionLine(line) < 0)
+                        {
+                            success = false;
+                        }
+
+                        StartLongTransactionTimer();
+
+                        // Is that the end of a transaction?
+                        if (Parser.IsEndTransaction(line))
+                        {
+                            EndTransaction();
+                        }
                     }
                 }
-            }
             // Return whether all lines were inserted
             return success;
         }
