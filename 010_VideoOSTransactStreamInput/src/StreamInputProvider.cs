@@ -98,14 +98,19 @@ namespace VideoOS.Transact.StreamInput
             bool res = false;
             try
             {
-                // If Start throws, _oneCapture stays set, so later StartCapture calls return true
-                // until StopCapture clears it.
+                // If Start fails, the capture is stopped and _oneCapture cleared, so a later
+                // StartCapture call tries again.
                 _oneCapture = new OneCapture(this, source);
                 res = _oneCapture.Start();
             }
             catch
             {
                 res = false;
+            }
+            if (!res && _oneCapture != null)
+            {
+                _oneCapture.Stop();
+                _oneCapture = null;
             }
             return res;
         }
