@@ -420,11 +420,11 @@ namespace VideoOS.Transact.Providers.StreamInput
 
             foreach (char c in filterString.ToCharArray())
             {
-                // Only control characters are escaped. Each one is encoded and every resulting
+                // Only control characters and the backslash are escaped. Each one is encoded and every resulting
                 // byte is written as \x## in lowercase hex. For example TAB (9) becomes "\x09" and
-                // LF becomes "\x0a". Printable characters, including a backslash, are written
+                // LF becomes "\x0a". Other printable characters are written
                 // unchanged.
-                if (Char.IsControl(c))
+                if (Char.IsControl(c) || c == '\\')
                 {
                     char[] array = new char[1];
                     array[0] = c;
@@ -476,6 +476,7 @@ namespace VideoOS.Transact.Providers.StreamInput
                 MessageBox.Show(this, ex.Message);
             }
             _isNewLineCheckBox.Checked = IsNewLine;
+            _okButton.Enabled = _filterTextBox.Text.Length > 0;
         }
 
         private void _okButton_Click(object sender, EventArgs e)
@@ -505,7 +506,7 @@ namespace VideoOS.Transact.Providers.StreamInput
         private void _filterTextBox_TextChanged(object sender, EventArgs e)
         {
             // OK requires a non-empty filter text. This handler only runs when the text changes,
-            // so OK stays enabled after Load if the text does not change.
+            // so Load also sets the initial state of OK.
             _okButton.Enabled = _filterTextBox.Text.Length > 0;
         }
 
