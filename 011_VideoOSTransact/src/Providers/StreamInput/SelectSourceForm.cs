@@ -584,7 +584,7 @@ namespace VideoOS.Transact.Providers.StreamInput
 
             // OK is enabled only after a stop that returned at least one byte. An empty array
             // counts the same as null.
-            if (InputBytes != null && InputBytes.Length > 0)
+            if (!_isRunning && InputBytes != null && InputBytes.Length > 0)
             {
                 state = true;
             }
@@ -602,7 +602,7 @@ namespace VideoOS.Transact.Providers.StreamInput
             {
                 if (_toolTip == null)
                 {
-                    _toolTip = new System.Windows.Forms.ToolTip();
+                    _toolTip = new System.Windows.Forms.ToolTip(components);
                 }
             }
             catch
