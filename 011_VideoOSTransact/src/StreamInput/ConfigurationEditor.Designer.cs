@@ -616,12 +616,14 @@ namespace VideoOS.Transact.StreamInput
             GetEvents();
             if (_allEvents != null)
             {
-                var form = new VideoOS.Transact.Providers.StreamInput.ConfigUI.EventSelectionForm(_allEvents.Values, 
-                                                  GetEventIdsFromMask(StartMask));
-                if(form.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+                using (var form = new VideoOS.Transact.Providers.StreamInput.ConfigUI.EventSelectionForm(_allEvents.Values, 
+                                                  GetEventIdsFromMask(StartMask)))
                 {
-                    _startMaskEvents = form.SelectedEvents;
-                    StartMask = GetMaskFromEvents(_startMaskEvents);
+                    if(form.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+                    {
+                        _startMaskEvents = form.SelectedEvents;
+                        StartMask = GetMaskFromEvents(_startMaskEvents);
+                    }
                 }
             }
         }
@@ -631,12 +633,14 @@ namespace VideoOS.Transact.StreamInput
             GetEvents();
             if (_allEvents != null)
             {
-                var form = new VideoOS.Transact.Providers.StreamInput.ConfigUI.EventSelectionForm(_allEvents.Values, 
-                                                  GetEventIdsFromMask(StopMask));
-                if(form.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+                using (var form = new VideoOS.Transact.Providers.StreamInput.ConfigUI.EventSelectionForm(_allEvents.Values, 
+                                                  GetEventIdsFromMask(StopMask)))
                 {
-                    _stopMaskEvents = form.SelectedEvents;
-                    StopMask = GetMaskFromEvents(_stopMaskEvents);
+                    if(form.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+                    {
+                        _stopMaskEvents = form.SelectedEvents;
+                        StopMask = GetMaskFromEvents(_stopMaskEvents);
+                    }
                 }
             }
         }
@@ -761,7 +765,7 @@ namespace VideoOS.Transact.StreamInput
                     realSearchString = WildCardRegEx.WildcardToRegex(realSearchString);
                     break;
                 case "Exact":
-                    realSearchString = "^" + realSearchString + @"\z";
+                    realSearchString = "^" + System.Text.RegularExpressions.Regex.Escape(realSearchString) + @"\z";
                     break;
             }
             return realSearchString;
