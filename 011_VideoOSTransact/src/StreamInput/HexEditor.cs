@@ -501,7 +501,7 @@ namespace VideoOS.Transact.StreamInput
 		    {
 		        return;
 		    }
-		    if (index > DataString.Length)
+		    if (index >= DataString.Length)
 		    {
 		        index = DataString.Length - 1;
 		    }
@@ -559,6 +559,10 @@ namespace VideoOS.Transact.StreamInput
 			ControlPaint.DrawBorder3D(e.Graphics, 0, 0, this.Width, this.Height, Border3DStyle.SunkenInner, Border3DSide.All);
 
 			Size clientSize = ClientSize;
+			if (clientSize.Width <= 2 || clientSize.Height <= 2)
+			{
+				return;
+			}
 			Bitmap bm = new Bitmap(clientSize.Width - 2, ClientSize.Height - 2);
             Graphics g = Graphics.FromImage(bm);
 			// The drawing origin follows the scroll position. When it changes, another paint is
@@ -656,6 +660,8 @@ namespace VideoOS.Transact.StreamInput
             }
 
             e.Graphics.DrawImageUnscaled(bm, 1, 1);
+            g.Dispose();
+            bm.Dispose();
         }
 
         /// <summary>
