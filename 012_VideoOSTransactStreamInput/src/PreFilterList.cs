@@ -122,11 +122,11 @@ namespace VideoOS.Transact.StreamInput
         }
 
         /// <summary>
-        /// Returns null when the list is empty or every filter has length 0.
+        /// Returns null when the list is empty.
         /// </summary>
         private PreFilter FindLongest()
         {
-            int max = 0;
+            int max = -1;
             PreFilter res = null;
             for (int i = 0; i < Count; i++)
             {
@@ -146,8 +146,8 @@ namespace VideoOS.Transact.StreamInput
             ArrayList sorted = new ArrayList();
 
             // Each pass removes one filter and appends it to sorted, building the list in
-            // descending length order. A filter of length 0 is never returned by FindLongest, so
-            // Remove(null) removes nothing and this loop would never end.
+            // descending length order. FindLongest also returns filters of length 0, so every
+            // pass shrinks the list.
             while (Count > 0)
             {
                 PreFilter max = FindLongest();
@@ -295,10 +295,10 @@ namespace VideoOS.Transact.StreamInput
         /// <returns>Index of added value</returns>
         public int Add(object value)
         {
-            // Appends without sorting, so filters added through this overload can break the
-            // longest-first order that MaxLength and FindFirstMatch rely on.
+            // Inserts in sorted position to keep the longest-first order that MaxLength and
+            // FindFirstMatch rely on.
             if (!(value is PreFilter)) throw new ArgumentException("Only objects of type 'PreFilter may be added to PreFilterList");
-            return _list.Add(value);
+            return AddFilter((PreFilter)value);
         }
 
         /// <summary>
