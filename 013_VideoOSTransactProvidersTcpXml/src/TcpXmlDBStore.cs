@@ -72,6 +72,10 @@ namespace VideoOS.Transact.Providers.TcpXml
 			try 
 			{
 				int transactionID = this.InsertTransaction();
+				if (transactionID == -1)
+				{
+					return;
+				}
 				ITransactServer dbTransact = TransactServer.GetInstance();
 				if (dbTransact != null)
 				{
