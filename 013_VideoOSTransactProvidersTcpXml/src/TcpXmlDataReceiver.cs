@@ -179,6 +179,8 @@ namespace VideoOS.Transact.Providers.TcpXml
 								}
 
 								_readBytesCount = _readStream.Read(_buffer, 0, TcpXmlConstants.RECEIVE_BUFFERSIZE);
+								if (_readBytesCount > 0)
+									_idleSince = DateTime.Now;
 								if (_readBytesCount == 0)
 								{
 									break;
@@ -225,6 +227,10 @@ namespace VideoOS.Transact.Providers.TcpXml
 					}
 					catch (ThreadAbortException)
 					{
+						_reconnectTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+						_reconnectTimer.Dispose();
+						_reconnectTimer = null;
+						CloseConnection();
 						return;
 					}
 					catch (Exception ex)
@@ -246,6 +252,7 @@ namespace VideoOS.Transact.Providers.TcpXml
 			_reconnectTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 			_reconnectTimer.Dispose();
 			_reconnectTimer = null;
+			CloseConnection();
 		}
 
 		/// <summary>
