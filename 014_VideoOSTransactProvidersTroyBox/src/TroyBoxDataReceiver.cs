@@ -148,7 +148,7 @@ namespace VideoOS.Transact.Providers.TroyBox
                 {
                     _readBytesCount = 0;                    
                     
-                    while (_readStream.CanRead && _readBytesCount == 0)
+                    while (!_stopFlag && _readStream.CanRead && _readBytesCount == 0)
                     {                        
                         try
                         {
@@ -212,7 +212,12 @@ namespace VideoOS.Transact.Providers.TroyBox
 
             // Clean up and dispose timer
             _reconnectTimer.Change(-1, -1);
-            _reconnectTimer.Dispose();
+            using (ManualResetEvent timerDone = new ManualResetEvent(false))
+            {
+                if (_reconnectTimer.Dispose(timerDone))
+                    timerDone.WaitOne();
+            }
+            CloseConnection();
             _reconnectTimer = null;
         }
 
@@ -262,15 +267,25 @@ namespace VideoOS.Transact.Providers.TroyBox
 
         private void OnReconnectTimer(object state)
         {
+            Timer timer = _reconnectTimer;
+            if (_stopFlag || timer == null)
+                return;
+
             if (!_connected)
             {
                 CloseConnection();
                 Connect();
             }
 
-            if (!_connected)
+            if (!_connected && !_stopFlag)
             {
-                _reconnectTimer.Change(TroyBoxConstants.CONNECT_CHECK_INTERVAL * 1000, -1);
+                try
+                {
+                    timer.Change(TroyBoxConstants.CONNECT_CHECK_INTERVAL * 1000, -1);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
             }
         }
 
