@@ -4,10 +4,12 @@
  * time, then opens the main host and then the admin host. OnStop closes both hosts first and stops
  * the server last. Both hosts are built from the same protocol, host name and port settings and
  * differ only in service type, contract and final path segment. Start and Stop let a console
- * caller drive the same start and stop path. Every start failure is caught and shown in a message
- * box, so one failing part does not keep the others from being tried.
+ * caller drive the same start and stop path. Every start failure is caught and reported, in a
+ * message box when interactive and in the event log otherwise, so one failing part does not keep
+ * the others from being tried.
  */
 using System;
+using System.Diagnostics;
 using System.ServiceProcess;
 using VideoOS.Transact.Util;
 using System.Configuration.Install;
@@ -60,6 +62,14 @@ namespace VideoOS.Transact.TransactService
         {
             OnStop();
         }
+
+        private void ReportStartFailure(string message)
+        {
+            if (Environment.UserInteractive)
+                MessageBox.Show(message);
+            else
+                EventLog.WriteEntry(message, EventLogEntryType.Error);
+        }
         
         private void InitializeComponent()
         {
@@ -94,7 +104,7 @@ namespace VideoOS.Transact.TransactService
                 }
                 catch(Exception ex)
                 {
-                    MessageBox.Show("Start of Transact Service failed: " + ex.Message);
+                    ReportStartFailure("Start of Transact Service failed: " + ex.Message);
                 }
             }
             try
@@ -116,12 +126,18 @@ namespace VideoOS.Transact.TransactService
             // each field keeps a second OnStop from closing it again.
             if (_serviceHost != null)
             {
-                _serviceHost.Close();
+                if (_serviceHost.State == CommunicationState.Faulted)
+                    _serviceHost.Abort();
+                else
+                    _serviceHost.Close();
 				_serviceHost = null;
             }
             if (_adminServiceHost != null)
             {
-                _adminServiceHost.Close();
+                if (_adminServiceHost.State == CommunicationState.Faulted)
+                    _adminServiceHost.Abort();
+                else
+                    _adminServiceHost.Close();
                 _adminServiceHost = null;
             }
 
@@ -197,7 +213,7 @@ namespace VideoOS.Transact.TransactService
             {
                 // Catches failures from address parsing, endpoint setup and Open, such as a port
                 // already in use.
-                MessageBox.Show("Start of Webservice failed: " + ex.Message);
+                ReportStartFailure("Start of Webservice failed: " + ex.Message);
             }
         }
 
@@ -266,7 +282,7 @@ namespace VideoOS.Transact.TransactService
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Start of Admin webservice failed: " + ex.Message);
+                ReportStartFailure("Start of Admin webservice failed: " + ex.Message);
             }
         }
     }
