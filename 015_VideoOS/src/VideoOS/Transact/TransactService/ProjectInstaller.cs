@@ -152,8 +152,10 @@ namespace VideoOS.Transact.TransactService
 
 				InstallPluginOnServer();
 			}
-			catch 
+			catch (Exception exc)
 			{
+				string message = "Service start or plug-in installation failed: " + Environment.NewLine + exc.Message;
+				MessageBox.Show(message , "", MessageBoxButtons.OK, MessageBoxIcon.Error );
 			}
 		}
 
@@ -273,8 +275,10 @@ namespace VideoOS.Transact.TransactService
 
 				ProcessStartInfo info = new ProcessStartInfo(app);
 				info.WorkingDirectory = path;
-				Process p = Process.Start(info);
-				p.WaitForExit();
+				using (Process p = Process.Start(info))
+				{
+					p.WaitForExit();
+				}
 			}
 			catch (Exception exc)
 			{
