@@ -58,14 +58,15 @@ namespace VideoOS.Transact.TransactService
 
         static void RunStandAlone()
         {
-            m_Svc = new CalbeviaTransactService();
-            m_ConsoleHandler = new ConsoleCtrlHandler();
-            m_ConsoleHandler.ControlEvent += new ConsoleCtrlHandler.ControlEventHandler(ConsoleHandler);
-
+            CalbeviaTransactService svc = new CalbeviaTransactService();
+            m_Svc = svc;
             // Created unsignalled, so WaitOne blocks this thread after Start returns until
             // ConsoleHandler sets it.
             m_StopEvent = new ManualResetEvent(false);
-            m_Svc.Start();
+            m_ConsoleHandler = new ConsoleCtrlHandler();
+            m_ConsoleHandler.ControlEvent += new ConsoleCtrlHandler.ControlEventHandler(ConsoleHandler);
+
+            svc.Start();
             m_StopEvent.WaitOne();
         }
 
