@@ -28,15 +28,15 @@ namespace TrayApplication
             // When the log does not exist the list simply stays empty.
             if (EventLog.Exists(VersionConstants.EventLogName))  
             {
-                EventLog log = new EventLog(VersionConstants.EventLogName);
-                foreach (EventLogEntry entry in log.Entries)
-                {
-                    // Newlines are removed so that a multi-line message fills only one list row.
-                    String message = entry.TimeGenerated.ToString() + " : " + entry.Message.Replace(Environment.NewLine, "");
-                    // Inserting at index 0 reverses the enumeration order, so the last entry
-                    // enumerated is shown first.
-                    _listBox.Items.Insert(0, message);
-                }
+                using (EventLog log = new EventLog(VersionConstants.EventLogName))
+                    foreach (EventLogEntry entry in log.Entries)
+                    {
+                        // Newlines are removed so that a multi-line message fills only one list row.
+                        String message = entry.TimeGenerated.ToString() + " : " + entry.Message.Replace(Environment.NewLine, "");
+                        // Inserting at index 0 reverses the enumeration order, so the last entry
+                        // enumerated is shown first.
+                        _listBox.Items.Insert(0, message);
+                    }
             }
         }
         private void _refreshButton_Click(object sender, EventArgs e)
