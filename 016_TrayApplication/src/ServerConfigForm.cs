@@ -91,6 +91,7 @@ namespace TrayApplication
                         
                         // Update configuration files
                         PluginConfigurationXML.UpdateSOAPData(TransactGlobals.TransactId, _serviceNameTextBox.Text, _hostTextBox.Text, Convert.ToString(_portNumericUpDown.Value), (String)_protocolComboBox.SelectedItem, _outsideHostTextBox.Text, Convert.ToString(_outsidePortNumericUpDown.Value));
+                        // Kept in step with the globals if the new settings are rolled back below.
 
                         // StartService shows its own message, including any program found on the
                         // port, before it returns false.
@@ -111,6 +112,7 @@ namespace TrayApplication
                             TransactGlobals.WebserviceProtocol = protocol;
                             TransactGlobals.TransactSOAPServiceOutsideHost = soapOutsideHost;
                             TransactGlobals.TransactSOAPServiceOutsidePort = soapOutsidePort;
+                            PluginConfigurationXML.UpdateSOAPData(TransactGlobals.TransactId, serviceName, soapHost, port, protocol, soapOutsideHost, soapOutsidePort);
                             //Start Transact with old values
                             ApplicationMain.StartService();
                         }
@@ -120,7 +122,10 @@ namespace TrayApplication
                 // outside it and the form stays open.
                 Close();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+            }
 
         }
         private void _cancelButton_Click(object sender, EventArgs e)
@@ -169,6 +174,7 @@ namespace TrayApplication
             {
                 foreach (WSTransactConnectionData master in masters)
                 {
+                    TransactAdminWebServiceClient masterTransactAdminWebServiceClient = null;
                     try
                     {
                         // Copies the master's seven fields into a new object for
@@ -182,9 +188,9 @@ namespace TrayApplication
                         masterConnectionData.OutsideHost = master.OutsideHost;
                         masterConnectionData.OutsidePort = master.OutsidePort;
 
-                        TransactAdminWebServiceClient masterTransactAdminWebServiceClient = dataModel.GetMasterWebServiceClient(masterConnectionData, out hostName);
+                        masterTransactAdminWebServiceClient = dataModel.GetMasterWebServiceClient(masterConnectionData, out hostName);
 
-                        success = masterTransactAdminWebServiceClient.SetConnectionData("", connectionData);
+                        success = masterTransactAdminWebServiceClient.SetConnectionData("", connectionData) && success;
 
                         // The client is closed right after the call, so each master gets its own
                         // short-lived connection.
@@ -195,6 +201,10 @@ namespace TrayApplication
                         // A failure to create the client or to make the call sets success to
                         // false, and the loop goes on to the next master.
                         success = false;
+                        if (masterTransactAdminWebServiceClient != null)
+                        {
+                            masterTransactAdminWebServiceClient.Abort();
+                        }
                     }
                 }
             }

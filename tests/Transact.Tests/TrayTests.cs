@@ -63,8 +63,8 @@ namespace Transact.Tests
             configuration.Load(PluginConfigurationXML.ConfigurationFile);
             XmlElement connection = (XmlElement)configuration.SelectSingleNode("//connection[@id='" + TransactGlobals.TransactId + "']");
             PluginConfigurationXML.RemoveSOAPData(TransactGlobals.TransactId);
-            Assert.Equal("9050", connection.GetAttribute("port"));
-            Assert.Equal("Net.Tcp", connection.GetAttribute("protocol"));
+            Assert.Equal(old[3], connection.GetAttribute("port"));
+            Assert.Equal(old[4], connection.GetAttribute("protocol"));
         }
 
         [Fact]
