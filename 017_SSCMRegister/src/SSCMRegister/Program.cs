@@ -59,6 +59,7 @@ namespace SSCMRegister
                             if (i >= args.Length)
                             {
                                 ShowHelp();
+                                break;
                             }
                             ISSCMResult1_0 res = sscmInterface.StartSuppress();
                             if (res.Success)
@@ -123,7 +124,7 @@ namespace SSCMRegister
                             {
                                 ShowHelp();
                             }
-                            switch(args.Length)
+                            switch(args.Length - i + 1)
                             {
                                 case 4:
                                     InstallSystem(args[i], args[i + 1], args[i + 2]);
@@ -392,17 +393,17 @@ namespace SSCMRegister
             }
             if (argLanguage != "en-US")
             {
-                localisedGroupTitles.Add("en-US", SSCMStringLibrary.SSCMStringLibrary.GetGroupStringSingle(argGroup, "en-US", enUS));
-                localisedProductTitles.Add("en-US", SSCMStringLibrary.SSCMStringLibrary.GetProductString(argGroup, argProduct, "en-US", enUS));
+                localisedGroupTitles["en-US"] = SSCMStringLibrary.SSCMStringLibrary.GetGroupStringSingle(argGroup, "en-US", enUS);
+                localisedProductTitles["en-US"] = SSCMStringLibrary.SSCMStringLibrary.GetProductString(argGroup, argProduct, "en-US", enUS);
             }
-            localisedDescriptions.Add("en-US", SSCMStringLibrary.SSCMStringLibrary.GetGroupDescriptionString(argGroup, "en-US", enUS));
+            localisedDescriptions["en-US"] = SSCMStringLibrary.SSCMStringLibrary.GetGroupDescriptionString(argGroup, "en-US", enUS);
 
             //as the current language should exist (should have been checked in the SSCM Register program)
             //this will be the name used as the default for this group/product combination
             string currentProductName = SSCMStringLibrary.SSCMStringLibrary.GetProductString(argGroup, argProduct, argLanguage, currentCulture);
             string currentGroupName = SSCMStringLibrary.SSCMStringLibrary.GetGroupStringSingle(argGroup, argLanguage, currentCulture);
-            localisedGroupTitles.Add(argLanguage, currentGroupName);
-            localisedProductTitles.Add(argLanguage, currentProductName);
+            localisedGroupTitles[argLanguage] = currentGroupName;
+            localisedProductTitles[argLanguage] = currentProductName;
 
 
             ISSCMResult1_0 res;
