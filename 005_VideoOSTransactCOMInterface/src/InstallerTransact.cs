@@ -71,17 +71,22 @@ namespace VideoOS.Transact.COMInterface
 
             try
             {
-                // The process exit code is not checked. Only a timeout after 10 seconds or a start
-                // failure counts as false, and each case shows a message box, so an unattended
-                // install would block on it.
-                Process p = Process.Start(gacQuotedAppPath, gacUtilArgs);
-
-                //Wait for processes to end - time out if it takes longer than 10s
-                status = p.WaitForExit(10000);
-                if (!status)
+                // A timeout after 10 seconds, a non-zero exit code or a start failure counts as
+                // false, and each case shows a message box, so an unattended install would block
+                // on it.
+                using (Process p = Process.Start(gacQuotedAppPath, gacUtilArgs))
                 {
-                    p.Kill();
-                    throw new ApplicationException("GacUtil.exe failed");
+                    //Wait for processes to end - time out if it takes longer than 10s
+                    status = p.WaitForExit(10000);
+                    if (!status)
+                    {
+                        p.Kill();
+                        throw new ApplicationException("GacUtil.exe failed");
+                    }
+                    if (p.ExitCode != 0)
+                    {
+                        throw new ApplicationException("GacUtil.exe failed");
+                    }
                 }
             }
             catch (Exception ex)
