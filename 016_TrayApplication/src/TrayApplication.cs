@@ -235,11 +235,13 @@ namespace TrayApplication
         /// </summary>
         private void StartService(object sender, EventArgs e)
         {
-            Process process = new Process();
-            process.StartInfo.FileName = Application.ExecutablePath;
-            process.StartInfo.Arguments = "-startservice";
-            process.StartInfo.UseShellExecute = true;
-            process.Start();
+            using (Process process = new Process())
+            {
+                process.StartInfo.FileName = Application.ExecutablePath;
+                process.StartInfo.Arguments = "-startservice";
+                process.StartInfo.UseShellExecute = true;
+                process.Start();
+            }
         }
 
         /// <summary>
@@ -247,11 +249,13 @@ namespace TrayApplication
         /// </summary>
         private void StopService(object sender, EventArgs e)
         {
-            Process process = new Process();
-            process.StartInfo.FileName = Application.ExecutablePath;
-            process.StartInfo.Arguments = "-stopservice";
-            process.StartInfo.UseShellExecute = true;
-            process.Start();
+            using (Process process = new Process())
+            {
+                process.StartInfo.FileName = Application.ExecutablePath;
+                process.StartInfo.Arguments = "-stopservice";
+                process.StartInfo.UseShellExecute = true;
+                process.Start();
+            }
         }
 
         private void ShowServiceConfig(object sender, EventArgs e)
