@@ -321,17 +321,21 @@ namespace VideoOS.Transact.ClientAdmin
         {
             try
             {
-                FormSelectProvider dlg = new FormSelectProvider();
-                DialogResult retDlg = dlg.ShowDialog(this, DataModel);
-                if (retDlg == DialogResult.OK)
+                using (FormSelectProvider dlg = new FormSelectProvider())
                 {
-                    WSTransactProvider provider = dlg.SourceProvider;
-                    if (provider != null)
+                    DialogResult retDlg = dlg.ShowDialog(this, DataModel);
+                    if (retDlg == DialogResult.OK)
                     {
-                        FormEditSource dlgSource = new FormEditSource(provider, dlg.SourceName);
-                        dlgSource.dataModel = _dataModel;
-                        dlgSource.ShowDialog(this);
-                        RefreshSources();
+                        WSTransactProvider provider = dlg.SourceProvider;
+                        if (provider != null)
+                        {
+                            using (FormEditSource dlgSource = new FormEditSource(provider, dlg.SourceName))
+                            {
+                                dlgSource.dataModel = _dataModel;
+                                dlgSource.ShowDialog(this);
+                            }
+                            RefreshSources();
+                        }
                     }
                 }
             }
@@ -362,10 +366,12 @@ namespace VideoOS.Transact.ClientAdmin
                     MessageBox.Show(this, msg);
                     return;
                 }
-                FormEditSource dlg = new FormEditSource();
-                dlg.dataModel = _dataModel;
-                dlg.Source = realSourceInDataModel;
-                dlg.ShowDialog(this);
+                using (FormEditSource dlg = new FormEditSource())
+                {
+                    dlg.dataModel = _dataModel;
+                    dlg.Source = realSourceInDataModel;
+                    dlg.ShowDialog(this);
+                }
                 // After the dialog closes, whatever its result, a source that is Running is
                 // suspended and then resumed.
                 WSTransactSourceState state = _dataModel.GetSourceState(realSourceInDataModel.Id);
