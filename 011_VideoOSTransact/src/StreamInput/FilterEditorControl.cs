@@ -399,39 +399,41 @@ namespace VideoOS.Transact.StreamInput
         /// <param name="filterString">The filter text shown first</param>
         private void EditFilter(PreFilter old, string filterString)
         {
-            EditFilterForm form = new EditFilterForm();
-            form.Encoding = _filterEncoding;
-            form.FilterString = filterString;
-            if (old != null)
+            using (EditFilterForm form = new EditFilterForm())
             {
-                form.SubstitutionString = old.HasSubstitution ? _filterEncoding.GetString(old.Substitution) : "";
-                form.IsNewLine = old.IsNewLine;
-            }
-            if (form.ShowDialog(this) != DialogResult.OK)
-            {
-                return;
-            }
-            byte[] filter = _filterEncoding.GetBytes(form.FilterString);
-            if (filter.Length == 0)
-            {
-                return;
-            }
-            byte[] substitution = _filterEncoding.GetBytes(form.SubstitutionString ?? "");
-            PreFilter edited = new PreFilter(filter, substitution.Length > 0 ? substitution : null, form.IsNewLine);
-
-            if (old != null)
-            {
-                _preFilters.Remove(old);
-            }
-            for (int i = _preFilters.Count - 1; i >= 0; i--)
-            {
-                if (_preFilters[i].FilterAsString == edited.FilterAsString)
+                form.Encoding = _filterEncoding;
+                form.FilterString = filterString;
+                if (old != null)
                 {
-                    _preFilters.RemoveAt(i);
+                    form.SubstitutionString = old.HasSubstitution ? _filterEncoding.GetString(old.Substitution) : "";
+                    form.IsNewLine = old.IsNewLine;
                 }
+                if (form.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                byte[] filter = _filterEncoding.GetBytes(form.FilterString);
+                if (filter.Length == 0)
+                {
+                    return;
+                }
+                byte[] substitution = _filterEncoding.GetBytes(form.SubstitutionString ?? "");
+                PreFilter edited = new PreFilter(filter, substitution.Length > 0 ? substitution : null, form.IsNewLine);
+
+                if (old != null)
+                {
+                    _preFilters.Remove(old);
+                }
+                for (int i = _preFilters.Count - 1; i >= 0; i--)
+                {
+                    if (_preFilters[i].FilterAsString == edited.FilterAsString)
+                    {
+                        _preFilters.RemoveAt(i);
+                    }
+                }
+                _preFilters.Add(edited);
+                ShowFilters();
             }
-            _preFilters.Add(edited);
-            ShowFilters();
         }
 
         private void _addButton_Click(object sender, EventArgs e)
