@@ -14,7 +14,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// The administration client's screens (001, issue 8), in what runs without a display: the plug-ins'
+    /// The administration client's screens (001), in what runs without a display: the plug-ins'
     /// editors that FactoryFinder finds, and the resources under the names the screens ask for.
     /// </summary>
     public class AdminScreenTests

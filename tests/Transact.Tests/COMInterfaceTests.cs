@@ -15,7 +15,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// 005 (issue 11): the COM reader library reads receipts through TransactRemoting from a Remoting
+    /// 005: the COM reader library reads receipts through TransactRemoting from a Remoting
     /// server set up as the service sets it up, with the server's data side on the test database.
     /// </summary>
     [Collection("Database")]

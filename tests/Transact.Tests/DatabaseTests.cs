@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Transact.Tests
 {
-    /// <summary>003 with the database (issue 3): the server's data operations through the SQL Server stand-in.</summary>
+    /// <summary>003 with the database: the server's data operations through the SQL Server stand-in.</summary>
     [Collection("Database")]
     public class DatabaseTests
     {

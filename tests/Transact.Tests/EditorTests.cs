@@ -11,7 +11,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// The event dialogs and the stream-input editor of the administration client (001, 011, issue 8),
+    /// The event dialogs and the stream-input editor of the administration client (001, 011),
     /// created but never shown: their controls are set and read as the user sets and reads them.
     /// </summary>
     public class EditorTests

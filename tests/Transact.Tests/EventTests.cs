@@ -17,7 +17,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// Events (issue 7): defined through the admin web service of the running service, raised by the lines
+    /// Events: defined through the admin web service of the running service, raised by the lines
     /// stored for a source, and sent to a TCP and a UDP listener on this machine.
     /// </summary>
     [Collection("Database")]

@@ -17,7 +17,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// The GenericXml plug-in (007, issue 12) in the running service: a client posts XML and data to its
+    /// The GenericXml plug-in (007) in the running service: a client posts XML and data to its
     /// web service and reads the data back.
     /// </summary>
     [Collection("Database")]

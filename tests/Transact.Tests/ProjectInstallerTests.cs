@@ -7,7 +7,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// 015 (issue 13): the service's ProjectInstaller, run by Mono's installutil on a copy of the
+    /// 015: the service's ProjectInstaller, run by Mono's installutil on a copy of the
     /// install folder, with settings (Mono's registry) and plug-in folder of the test's own.
     /// </summary>
     public class ProjectInstallerTests : IDisposable

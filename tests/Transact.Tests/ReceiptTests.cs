@@ -25,7 +25,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// Issue 6: receipt bytes from a register (a peer on this machine) come in through each input
+    /// Receipt bytes from a register (a peer on this machine) come in through each input
     /// plug-in of the running service, are stored as transactions and lines, and come back from
     /// the read web service; then the rules of the stream input that the store keeps.
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Transact.Tests
 {
     /// <summary>
-    /// 017 (issue 13): SSCMRegister, run from the install folder, registers a component with the
+    /// 017: SSCMRegister, run from the install folder, registers a component with the
     /// download manager (its stand-in keeps the register in a folder of the test's own).
     /// </summary>
     public class SSCMRegisterTests : IDisposable

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Transact.Tests
 {
-    /// <summary>The service (015, issue 5): started behind its licence check, with the plug-ins of out/Providers.</summary>
+    /// <summary>The service (015): started behind its licence check, with the plug-ins of out/Providers.</summary>
     [Collection("Database")]
     public class ServiceTests
     {

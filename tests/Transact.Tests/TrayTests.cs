@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Transact.Tests
 {
-    /// <summary>016 (issue 9): what the tray manager's windows decide.</summary>
+    /// <summary>016: what the tray manager's windows decide.</summary>
     public class TrayTests
     {
         [Fact]
