@@ -96,7 +96,7 @@ namespace TrayApplication
                     // TransactSOAPServicePort is "8080".
                     foreach (MIB_EXTCPROW connection in ipHelper.TcpExConnections.table)
                     {
-                        if (connection.Local.Port == Convert.ToInt32(Convert.ToInt32(TransactGlobals.TransactSOAPServicePort)))
+                        if (connection.Local.Port == Convert.ToInt32(TransactGlobals.TransactSOAPServicePort))
                         {
                             // The owning process's window title and main module path fill {0} and
                             // {1} of the PortProcess format.
