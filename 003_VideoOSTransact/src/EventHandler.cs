@@ -47,83 +47,83 @@ namespace VideoOS.Transact
                         try
                         {
 
-                        // get all events from the event groups
-                        ITransactEventConfigurations allEventConfigurations = TransactServer.GetInstance().EventConfigurations;
+                            // get all events from the event groups
+                            ITransactEventConfigurations allEventConfigurations = TransactServer.GetInstance().EventConfigurations;
 
-                        // load all the event configurations into a list of I'TransactEventConfiguration for further handling
-                        List<ITransactEventConfiguration> eventConfigurationsToHandle = new List<ITransactEventConfiguration>();
-                        foreach (ITransactEventConfiguration eventConf in allEventConfigurations)
-                        {
-                            eventConfigurationsToHandle.Add(eventConf);
-                        }
-
-                        // this list contains event groups that triggered events
-                        List<ITransactEventConfiguration> eventGroupsThatTriggeredEvents = new List<ITransactEventConfiguration>();
-
-                        // this list contains event groups that potentially may trigger events byt combination
-                        List<ITransactEventConfiguration> eventGroupsThatMayTriggerEvents = new List<ITransactEventConfiguration>();
-
-                        // go through all EventGroups in the EventHandleObject
-                        foreach (Guid eventGrpId in eventHandleObject.EventGroupIds)
-                        {
-                            // send event, if anything matche this event group
-                            bool eventTriggered = false;
-
-                            ITransactEventConfiguration eventGrp = allEventConfigurations.Find(eventGrpId);
-                            foreach (ITransactEvent eventItem in eventGrp.Events)
+                            // load all the event configurations into a list of I'TransactEventConfiguration for further handling
+                            List<ITransactEventConfiguration> eventConfigurationsToHandle = new List<ITransactEventConfiguration>();
+                            foreach (ITransactEventConfiguration eventConf in allEventConfigurations)
                             {
-                                // check to see if any of the search events matches the transaction line and UDP is enabled
-                                if (eventItem.ShouldSendEvent(eventHandleObject.EventString))
+                                eventConfigurationsToHandle.Add(eventConf);
+                            }
+
+                            // this list contains event groups that triggered events
+                            List<ITransactEventConfiguration> eventGroupsThatTriggeredEvents = new List<ITransactEventConfiguration>();
+
+                            // this list contains event groups that potentially may trigger events byt combination
+                            List<ITransactEventConfiguration> eventGroupsThatMayTriggerEvents = new List<ITransactEventConfiguration>();
+
+                            // go through all EventGroups in the EventHandleObject
+                            foreach (Guid eventGrpId in eventHandleObject.EventGroupIds)
+                            {
+                                // send event, if anything matche this event group
+                                bool eventTriggered = false;
+
+                                ITransactEventConfiguration eventGrp = allEventConfigurations.Find(eventGrpId);
+                                foreach (ITransactEvent eventItem in eventGrp.Events)
                                 {
-                                    eventTriggered = true;
-                                    // send event
-                                    SendEvent(eventGrp.Host, eventGrp.Port, eventItem.EventString, eventGrp.CommType);
-                                    // add this group to the list of groups that triggered events
-                                    eventGroupsThatTriggeredEvents.Add(eventGrp);
+                                    // check to see if any of the search events matches the transaction line and UDP is enabled
+                                    if (eventItem.ShouldSendEvent(eventHandleObject.EventString))
+                                    {
+                                        eventTriggered = true;
+                                        // send event
+                                        SendEvent(eventGrp.Host, eventGrp.Port, eventItem.EventString, eventGrp.CommType);
+                                        // add this group to the list of groups that triggered events
+                                        eventGroupsThatTriggeredEvents.Add(eventGrp);
+                                    }
+                                }
+
+                                // add the groups with combination match definition to the list of "may trigger" 
+                                if (!eventTriggered && eventGrp.EventGroupCombinationMatchDefinition != string.Empty)
+                                {
+                                    eventGroupsThatMayTriggerEvents.Add(eventGrp);
                                 }
                             }
 
-                            // add the groups with combination match definition to the list of "may trigger" 
-                            if (!eventTriggered && eventGrp.EventGroupCombinationMatchDefinition != string.Empty)
-                            {
-                                eventGroupsThatMayTriggerEvents.Add(eventGrp);
-                            }
-                        }
+                            // we then check all the events that "may trigger", if they can be triggered by a combination of other matched events
+                            // and we do this until no matches are found
 
-                        // we then check all the events that "may trigger", if they can be triggered by a combination of other matched events
-                        // and we do this until no matches are found
-
-                        //begin by assuming that we have a "may trigger match"
-                        bool mayTriggerCombinationMatch = true;
-                        List<ITransactEventConfiguration> removeEventGroupsThatMayTriggerEvents = new List<ITransactEventConfiguration>();
-                        while (mayTriggerCombinationMatch)
-                        {
-                            mayTriggerCombinationMatch = false;
-                            foreach (ITransactEventConfiguration mayTriggerEvent in eventGroupsThatMayTriggerEvents)
+                            //begin by assuming that we have a "may trigger match"
+                            bool mayTriggerCombinationMatch = true;
+                            List<ITransactEventConfiguration> removeEventGroupsThatMayTriggerEvents = new List<ITransactEventConfiguration>();
+                            while (mayTriggerCombinationMatch)
                             {
-                                if (mayTriggerEvent.IsTriggeredByEventGroupCombination(eventGroupsThatTriggeredEvents, eventConfigurationsToHandle))
+                                mayTriggerCombinationMatch = false;
+                                foreach (ITransactEventConfiguration mayTriggerEvent in eventGroupsThatMayTriggerEvents)
                                 {
-                                    mayTriggerCombinationMatch = true;
+                                    if (mayTriggerEvent.IsTriggeredByEventGroupCombination(eventGroupsThatTriggeredEvents, eventConfigurationsToHandle))
+                                    {
+                                        mayTriggerCombinationMatch = true;
 
-                                    // send event, if anything matche this event group
-                                    SendEvent(mayTriggerEvent.Host, mayTriggerEvent.Port, mayTriggerEvent.EventGroupCombinationMatchEventString, mayTriggerEvent.CommType);
+                                        // send event, if anything matche this event group
+                                        SendEvent(mayTriggerEvent.Host, mayTriggerEvent.Port, mayTriggerEvent.EventGroupCombinationMatchEventString, mayTriggerEvent.CommType);
                                     
-                                    // add this group to the list of groups that triggered events
-                                    eventGroupsThatTriggeredEvents.Add(mayTriggerEvent);
+                                        // add this group to the list of groups that triggered events
+                                        eventGroupsThatTriggeredEvents.Add(mayTriggerEvent);
 
-                                    // remember to remove this event group from the "mayTriggerList" as it has already triggered
-                                    removeEventGroupsThatMayTriggerEvents.Add(mayTriggerEvent);
+                                        // remember to remove this event group from the "mayTriggerList" as it has already triggered
+                                        removeEventGroupsThatMayTriggerEvents.Add(mayTriggerEvent);
                                 
+                                    }
                                 }
-                            }
 
-                            // now do some cleanup of the mayTriggerlist
-                            foreach (ITransactEventConfiguration theevent in removeEventGroupsThatMayTriggerEvents)
-                            {
-                                eventGroupsThatMayTriggerEvents.Remove(theevent);
+                                // now do some cleanup of the mayTriggerlist
+                                foreach (ITransactEventConfiguration theevent in removeEventGroupsThatMayTriggerEvents)
+                                {
+                                    eventGroupsThatMayTriggerEvents.Remove(theevent);
+                                }
+                                removeEventGroupsThatMayTriggerEvents.Clear();
                             }
-                            removeEventGroupsThatMayTriggerEvents.Clear();
-                        }
                         }
                         catch (Exception ex)
                         {
@@ -139,10 +139,10 @@ namespace VideoOS.Transact
             }
             lock (_eventList)
             {
-            foreach (EventHandleObject handleObj in _eventList)
-            {
-                TransactLogger.LogDebug("Closing Event Handler - Event not send: " + handleObj.EventString);
-            }
+                foreach (EventHandleObject handleObj in _eventList)
+                {
+                    TransactLogger.LogDebug("Closing Event Handler - Event not send: " + handleObj.EventString);
+                }
             }
         }
 

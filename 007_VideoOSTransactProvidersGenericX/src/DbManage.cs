@@ -253,8 +253,9 @@ namespace VideoOS.Transact.Providers.GenericXml
       DataSet result = handler.ExecuteFetch(cmd);
       if (result == null)
       {
-        TransactLogger.LogWarning(string.Format("Failed to fetch LineId for SourceId {0} and transactId {1}", sourceId, transactId));
-        throw new InvalidOperationException(string.Format("Failed to fetch LineId for SourceId {0} and transactId {1}", sourceId, transactId));
+        string message = string.Format("Failed to fetch LineId for SourceId {0} and transactId {1}", sourceId, transactId);
+        TransactLogger.LogWarning(message);
+        throw new InvalidOperationException(message);
       }
 
       DataRow row = result.Tables[0].Rows[0];
