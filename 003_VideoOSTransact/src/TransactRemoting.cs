@@ -132,11 +132,11 @@ namespace VideoOS.Transact
 				if (channelType == HTTP_CHANNELTYPE)
 				{
 					// Binary messages on HTTP too: Mono's SOAP formatter cannot read back the DateTime arguments of the reader
-					serverSinkProvider = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
+					serverSinkProvider = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Low };
 				}
 				else
 				{
-					serverSinkProvider = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
+					serverSinkProvider = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Low };
 				}
 
 				// Custom Header Remoting sink provider etc
