@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.ServiceModel;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -49,6 +50,9 @@ namespace Transact.Tests
                 }
 
                 Assert.True(model.Connect());
+                // The connection data go only to a caller with the token.
+                Assert.Equal(TransactGlobals.TransactId, model.GetConnectionData().Id);
+                Assert.Throws<FaultException<WSTransactFault>>(() => new TransactAdminWebService().GetConnectionData("not the token"));
                 WSTransactProvider tcp = model.GetProviders().Single(provider => provider.Name == "TCP XML Transact provider");
                 Assert.Equal(registered.Rows.Count, model.GetProviders().Length);
                 Guid configurationId = model.GetConfigurationsForProvider(tcp.Id).Single().Id;

@@ -195,6 +195,11 @@ namespace VideoOS.Transact.TransactService
             {
                 TransactLogger.LogDebug("WebService.GetConnectionData: token=" + token);
             }
+            if (!ValidateToken(token))
+            {
+                TransactLogger.LogDebug("WebService.GetConnectionData: token invalid");
+                throw new FaultException<WSTransactFault>(new WSTransactFault(WSTransactFaultState.Token, token));
+            }
 
 			WSTransactConnectionData data = new WSTransactConnectionData(TransactGlobals.TransactSOAPServiceName, TransactGlobals.TransactId, TransactGlobals.TransactSOAPServiceHost, TransactGlobals.TransactSOAPServicePort, TransactGlobals.WebserviceProtocol, TransactGlobals.TransactSOAPServiceOutsideHost, TransactGlobals.TransactSOAPServiceOutsidePort);
             if (_logWebservice)
