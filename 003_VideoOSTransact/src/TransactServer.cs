@@ -701,6 +701,7 @@ namespace VideoOS.Transact
                 return false;
             }
             Sources.Add(source);
+            SetMinMaxValuesOnSource(source);
 
             return true;
         }
@@ -2417,6 +2418,7 @@ namespace VideoOS.Transact
                     if (newSource != null)
                     {
                         Sources.Add(newSource);
+                        SetMinMaxValuesOnSource(newSource);
                     }
                 }
             }
@@ -2440,7 +2442,7 @@ namespace VideoOS.Transact
             if (source != null)
             {
                 source.LastTransactionLineId = transactionLineId;
-                if (source.FirstTransactionLineId < 1)
+                if (source.FirstTransactionLineId < 1 || source.FirstTransactionLineId > transactionLineId)
                     source.FirstTransactionLineId = transactionLineId;
                 if (lineTime >= source.LastTransactionLineTime)
                 {

@@ -114,6 +114,10 @@ namespace Transact.Tests
             Assert.True(TransactDbUtil.SetCompletedTransaction(transactionId));
             Assert.Contains(transactionId, _server.GetDataSet("SELECT id FROM transactions WHERE completed", -1).Tables[0].Rows.Cast<DataRow>().Select(r => (int)r["id"]));
             Assert.Equal(ids[2], _server.GetMaxLineIdForSource(sourceId));
+            // The source's first and last line ids follow the lines, also after an update restarts it.
+            Assert.Equal(new[] { ids[0], ids[2] }, new[] { _server.Sources.GetById(sourceId).FirstTransactionLineId, _server.Sources.GetById(sourceId).LastTransactionLineId });
+            Assert.True(_server.UpdateSource(sourceId, "Till lines", Guid.Empty, 30, new List<Guid>(), new Properties()));
+            Assert.Equal(new[] { ids[0], ids[2] }, new[] { _server.Sources.GetById(sourceId).FirstTransactionLineId, _server.Sources.GetById(sourceId).LastTransactionLineId });
 
             ITransactReader reader = _server.CreateReader();
             ITransactReaderReturn receipts = reader.ReadForSource(sourceId, start.AddMinutes(-1), start.AddMinutes(1), 10);
