@@ -256,7 +256,8 @@ namespace VideoOS.Transact.COMInterface
         /// <returns></returns>
         private ITransactServer GetRetailServer()
         {
-            var ret = TransactRemoting.GetRemoteRetailServer();
+            var url = new Uri(ServerUrl);
+            var ret = TransactRemoting.GetRemoteRetailServer(url.Host, url.Port.ToString(), url.Scheme);
             return ret;
         }
 

@@ -76,7 +76,10 @@ namespace Transact.Tests
             int comId = StoreReceipt("COM till listed", "SOAP 3.10");
             using (new RemotingServer("tcp"))
             {
-                XElement sources = XElement.Parse(new RetailCOMInterface().GetSources());
+                // The server URL given to the object is the one it reads from, whatever the settings say.
+                string url = TransactRemoting.MakeServerUrl();
+                TransactGlobals.TransactPort = "1";
+                XElement sources = XElement.Parse(new RetailCOMInterface(url).GetSources());
 
                 XElement source = Assert.Single(sources.Elements("Source"), element => (string)element.Attribute("Name") == "COM till listed");
                 Assert.Equal(comId.ToString(), (string)source.Attribute("ComId"));
