@@ -165,8 +165,8 @@ namespace VideoOS.Transact.StreamInput
 
         public TransactParser(string startMask, string stopMask, int encodingPage, MaskPatternMethod searchMethod)
         {
-            _startMask = startMask;
-            _stopMask = stopMask;
+            _startMask = startMask ?? String.Empty;
+            _stopMask = stopMask ?? String.Empty;
             _encodingPage = encodingPage;
             _searchMethod = searchMethod;
         }

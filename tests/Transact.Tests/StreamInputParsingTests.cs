@@ -37,6 +37,8 @@ namespace Transact.Tests
             Assert.False(parser.IsStartTransaction("START4X"));
             Assert.False(parser.HasStopMask);
             Assert.False(parser.IsEndTransaction("anything"));
+            // A null mask is no mask either.
+            Assert.False(new TransactParser(null, null, Encoding.ASCII.CodePage, MaskPatternMethod.RegularExpression).IsEndTransaction("anything"));
             Assert.Equal("AB", parser.ByteListToString(new List<byte> { 0x41, 0x42 }));
         }
     }
