@@ -535,7 +535,9 @@ namespace VideoOs.Transact.Installer
             // Tries to connect up to 1000 times with a 500 ms pause each time, which is roughly 8
             // minutes at most. This covers a server that is still starting or a database that was
             // just created or dropped. If every attempt fails, the loop ends without an exception,
-            // and the failure only shows up when ExecuteNonQuery runs on a closed connection.
+            // and the last connection error is reported when ExecuteNonQuery fails on the closed
+            // connection.
+            Exception connectError = null;
             for (int i = 0; i < 1000; i++)
             {
 
@@ -546,10 +548,12 @@ namespace VideoOs.Transact.Installer
                     // catalogue show up here, inside the retry loop, rather than at execution
                     // time.
                     conn.ChangeDatabase(conn.Database);
+                    connectError = null;
                     break; // got connection, no error
                 }
-                catch
+                catch (Exception e)
                 {
+                    connectError = e;
                     // close open connections
                     conn.Close();
                     // Sleep quite a while to let SQL server free resources
@@ -571,8 +575,9 @@ namespace VideoOs.Transact.Installer
                 // which statement failed.
                 if (!continueOnError)
                 {
-                    string msg = "SQL statement failed:\n\n"+sql+"\n\nWith message:\n\n"+e.Message;
-                    ApplicationException ex = new ApplicationException(msg, e);
+                    Exception cause = connectError ?? e;
+                    string msg = "SQL statement failed:\n\n"+sql+"\n\nWith message:\n\n"+cause.Message;
+                    ApplicationException ex = new ApplicationException(msg, cause);
                     throw ex;
                 }
             }
