@@ -219,7 +219,7 @@ namespace VideoOS.Transact.StreamInput
             if (searchMethod == MaskPatternMethod.Wildcards)
             {
                 // Convert * and ? in pattern
-                res = WildCardRegEx.WildcardToRegex(mask);
+                res = WildCardRegEx.WildcardToRegex(mask ?? String.Empty);
             }
             else
             {
